@@ -1,0 +1,8 @@
+using UnityEngine;
+namespace People
+{
+    public class PeopleSelect : PeopleBase
+    {
+
+    }
+}

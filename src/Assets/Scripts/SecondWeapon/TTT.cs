@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class TTTT : MonoBehaviour
+{
+    [ContextMenu("Stop")]
+    public void Stop()
+    {
+        GetComponent<ParticleSystem>().Stop();
+    }
+    [ContextMenu("Play")]
+    public void Play()
+    {
+        GetComponent<ParticleSystem>().Play();
+    }
+}

@@ -1,0 +1,31 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Net.Sockets;
+using System.Net;
+using UnityEngine;
+
+using System.Text;
+public class Test : MonoBehaviour
+{
+  const int listenPort = 11000;
+  IEnumerator Start()
+  {
+        UdpClient listener = new UdpClient(listenPort);
+        IPEndPoint groupEP = new IPEndPoint(IPAddress.Any, listenPort);
+
+
+
+        while (true)
+        {
+            {
+                print("Waiting for broadcast");
+                byte[] bytes = listener.Receive(ref groupEP);
+
+                print($"Received broadcast from {groupEP} :");
+                print($" {Encoding.ASCII.GetString(bytes, 0, bytes.Length)}");
+            }
+            yield return null;
+        }
+
+    }
+}

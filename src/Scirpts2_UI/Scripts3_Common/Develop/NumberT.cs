@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class NumberT
+{
+    static readonly string Tail = "KMBTQ";
+    public static string NumberToSort(this ulong self, string format = "0.0")
+    {
+        return NumberToSort((float)self, format);
+    }
+    public static string NumberToSort(this float self, string format = "0.0")
+    {
+        float t = self;
+        int cur = -1;
+        while (t >= 1000 && cur < Tail.Length - 1)
+        {
+            t /= 1000;
+            cur++;
+        }
+        string r = "";
+        if (t % 1 <= 0.001f)
+        {
+            // 整数的去掉小数部分 此处整数指的是中间的进行几次的整数部分格式化
+            if (format.Contains("."))
+            { 
+                int indexRem1 = format.IndexOf('.');
+                format = format.Remove(indexRem1);
+            }
+        }
+        r = t.ToString(format);
+        if (cur >= 0)
+        {
+            return r + Tail[cur];
+        }
+        return r;
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class SingleLineHeaderAttribute : PropertyAttribute
+{
+    public string info;
+    public SingleLineHeaderAttribute(string info)
+    {
+        this.info = info;
+    }
+}

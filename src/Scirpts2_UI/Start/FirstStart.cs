@@ -1,0 +1,35 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class FirstStart : MonoBehaviour
+{
+    public Toggle hasRead;
+    private void Start()
+    {
+        if (PlayerPrefs.GetInt("FirstStart",0)!=0)
+        {
+            gameObject.SetActive(false);
+        }
+    }
+    public void FirstStartGame()
+    {
+        if (hasRead.isOn)
+        {
+            gameObject.SetActive(false);
+            PlayerPrefs.SetInt("FirstStart", 1);
+        }
+        else
+        {
+            TJApp.ShowToast("需要先同意用户协议和隐私政策");
+        }
+    }
+
+    public void yhxy()
+    {
+        TJ.APP.Api.UserAgreement();
+    }
+    public void yszc()
+    {
+        TJ.APP.Api.PrivacyPolicy();
+    }
+}

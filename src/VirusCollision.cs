@@ -1,0 +1,41 @@
+using UnityEngine;
+
+public class VirusCollision : VirusAttrBase
+{
+
+	public float collisionCd = 1;
+	float lastCollisionTime;
+
+	private void OnCollisionStay2D(Collision2D collision)
+	{
+		if (virusCommon.LockState_SkillUse.Count > 0)
+		{
+			return;
+		}
+		var sw = collision.gameObject.GetComponentInParent<VirusCommon>();
+		var tag = collision.gameObject.tag;
+		if (tag != "Virus")
+		{
+			return;
+		}
+		if (!(virusCommon.inGameArea && sw.inGameArea))
+		{
+			return;
+		}
+		if (sw.LockState_Damage.Count > 0)
+		{
+			return;
+		}
+		if (Time.time - lastCollisionTime < collisionCd)
+		{
+			return;
+		}
+		lastCollisionTime = Time.time;
+
+		//碰到之后炸
+		virusCommon.ani.Play("ExProcess");
+		virusCommon.SetMoveDir(
+			(Vector2)transform.position - (Vector2)collision.transform.position);
+
+	}
+}
