@@ -1,10 +1,7 @@
 using DG.Tweening;
-using DG.Tweening.Core;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using VELMENEX.Common;
-using VELMENEX.External.DOTween;
 using UnityEngine;
 using UnityEngine.UI;
 using static GameManager;

@@ -1,7 +1,6 @@
 using UnityEngine.Events;
 using UnityEngine;
 using System.Net.Mime;
-using GameD.SaveData;
 using DG.Tweening;
 
 public class SingleMono<T> : MonoBehaviour where T : SingleMono<T>
@@ -13,6 +12,7 @@ public class SingleMono<T> : MonoBehaviour where T : SingleMono<T>
 		New,
 		NoDelete,
 		None,
+		Replace_Old2New,
 	}
 
 	protected static T _instance;
@@ -30,11 +30,11 @@ public class SingleMono<T> : MonoBehaviour where T : SingleMono<T>
 	bool dontDestroyOnLoad_old;
 	public bool dontDestroyOnLoad = true;
 
-	void Awake()
+	protected virtual bool Awake()
 	{
 		if (singleMode == SingleMode.None)
 		{
-			return;
+			return true;
 		}
 		if (singleMode == SingleMode.Delete_New)
 		{
@@ -50,7 +50,7 @@ public class SingleMono<T> : MonoBehaviour where T : SingleMono<T>
 				if (singleMode == SingleMode.Delete)
 				{
 					Destroy(gameObject);
-					return;
+					return false;
 				}
 				else
 				{
@@ -64,6 +64,7 @@ public class SingleMono<T> : MonoBehaviour where T : SingleMono<T>
 		{
 			DontDestroyOnLoad(gameObject);
 		}
+		return true;
 	}
 
 	public void Start()

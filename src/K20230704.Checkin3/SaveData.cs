@@ -99,6 +99,10 @@ namespace GameD
             NoCommonEffect = 1,
 
             FlyMoney = 2,
+
+            ByItem = 4,
+
+            NormalMoveToRightBottom = 8,
         }
 
         public class MoneyChangePara

@@ -65,4 +65,13 @@ public class SaveData2 : GameD.SaveData
     /// 7天任务奖励领取
     /// </summary>
     public List<string> claimFinMissionAll;
+
+    public List<string> priceGiftHas;
+
+    public void PriceGiftHasAndSave(string name)
+    {
+        if (!priceGiftHas.Contains(name))
+            priceGiftHas.Add(name);
+        Save();
+    }
 }

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using GameD;
-using Spine.Unity;
 using System;
 using System.Collections;
 using System.Collections.Generic;

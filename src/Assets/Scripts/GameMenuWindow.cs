@@ -1,9 +1,7 @@
 using VELMENEX.DevKit;
 using UnityEngine;
-using VELMENEX.SDK.redsystem;
 using System.Linq;
 using UnityEngine.UI;
-using VELMENEX.SDK.webgl;
 using UnityEngine.Events;
 using System.Collections.Generic;
 using System.Collections;

@@ -11,7 +11,7 @@ public class AIPlayer : MonoBehaviour
     public Transform FirePoint;
     internal bool InGameStateOn = true;
     internal bool loginStateOn;
-    float tEnter, tStill, tExit;
+    internal float tEnter, tStill, tExit;
 
     // Start is called before the first frame update
     IEnumerator Start()

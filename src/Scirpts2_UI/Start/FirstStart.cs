@@ -26,10 +26,10 @@ public class FirstStart : MonoBehaviour
 
     public void yhxy()
     {
-        TJ.APP.Api.UserAgreement();
+        VELMENEX.APP.Api.UserAgreement();
     }
     public void yszc()
     {
-        TJ.APP.Api.PrivacyPolicy();
+        VELMENEX.APP.Api.PrivacyPolicy();
     }
 }

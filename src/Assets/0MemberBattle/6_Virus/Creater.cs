@@ -88,7 +88,7 @@ public class Creater : SingleMono<Creater>
 
 		var level = SingleMono<GameManager>.Instance.saveData;
 		var levelHPPara = SingletonConfigInResource<GameConfig>.Instance.levelDataSet[level.curLevel - 1].hpPara;
-		var playerForce = SingleMono<Player>.Instance.FireDamage * SingleMono<Player>.Instance.FireSpeed;
+		var playerForce = SingleMono<Player>.Instance.FireDamage * (ulong)SingleMono<Player>.Instance.FireSpeed;
 		var levelHPCount = (levelHPPara * playerForce) * level.curLevel + (level.curLevel * 100 * SingletonConfigInResource<GameConfig>.Instance.levelDataSet[level.curLevel - 1].hpPara2);
 		this.levelLeft.x = this.levelLeft.y = levelHPCount * SingleMono<GameManager>.Instance.saveData.HardLvOffsetHP;
 		StartCoroutine(LevelProcess());

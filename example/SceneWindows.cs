@@ -1,0 +1,4 @@
+public static partial class Scene
+{
+    static void BuildWindows() { }
+}

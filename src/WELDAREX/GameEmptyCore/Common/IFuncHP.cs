@@ -1,0 +1,6 @@
+public interface IFuncHP
+{
+    float CurHp { get; }
+
+    void Damage(ulong v);
+}
