@@ -36,9 +36,21 @@ public static class Program
             case "press": Input.SetPointer(true, new Vector3(float.Parse(a[1]), float.Parse(a[2]))); Engine.Frame(); return "";
             case "release": Input.SetPointer(false, Input.mousePosition); Engine.Frame(); return "";
             case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), a[1])); Engine.Frame(); return "";
-            case "wait": Engine.Run(float.Parse(a[1])); return "";
+            case "wait": Wait(float.Parse(a[1])); return "";
         }
         return "未知命令: " + a[0] + "\n";
+    }
+
+    /// <summary>Runs frames at the pace of the clock, as a player would: the offline coins count real time.</summary>
+    static void Wait(float seconds)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        for (float t = 0; t < seconds - 1e-4f; t += Engine.Step)
+        {
+            Engine.Frame();
+            var ahead = t + Engine.Step - clock.Elapsed.TotalSeconds;
+            if (ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+        }
     }
 
     public static GameObject Find(string path) =>
@@ -70,7 +82,7 @@ public static class Program
             foreach (var c in p.GetComponentsInChildren<Component>())
             {
                 if (!Visible(c.transform)) continue;
-                if (c is Text t && t.enabled && !string.IsNullOrEmpty(t.text) && t.GetComponentInParent<Button>() == null)
+                if (c is Text t && t.enabled && !string.IsNullOrEmpty(t.text) && t.GetComponentInParent<Selectable>() == null)
                     sb.AppendLine("  " + t.name + ": " + t.text.Replace("\n", " "));
                 else if (c is Button b)
                     sb.AppendLine("  (" + b.name + ")" + Caption(b) + (b.interactable ? "" : " 不可用"));

@@ -26,11 +26,12 @@ public static partial class Scene
         Root.SetActive(true);
     }
 
-    /// <summary>A new GameObject under a parent, with components.</summary>
+    /// <summary>A new GameObject under a parent, then its components, so they wake with the scene.</summary>
     public static GameObject Node(string name, Transform parent, params Type[] components)
     {
-        var g = new GameObject(name, components);
+        var g = new GameObject(name);
         g.transform.SetParent(parent, false);
+        foreach (var c in components) g.AddComponent(c);
         return g;
     }
 

@@ -10,7 +10,7 @@ using Xunit;
 /// <summary>Each test gets a fresh world and its own save folder; errors logged by the game are collected.</summary>
 public abstract class GameTest : IDisposable
 {
-    protected readonly List<string> errors = new List<string>();
+    protected readonly List<string> errors = new List<string>(), logs = new List<string>();
     readonly string dir = Path.Combine(Path.GetTempPath(), "fruit-test-" + Guid.NewGuid().ToString("N"));
 
     protected GameTest()
@@ -22,6 +22,7 @@ public abstract class GameTest : IDisposable
 
     void OnLog(string text, string trace, LogType type)
     {
+        logs.Add(text);
         if (type != LogType.Log && type != LogType.Warning) errors.Add(text + "\n" + trace);
     }
 

@@ -463,7 +463,7 @@ namespace UnityEngine
             var c = new Coroutine { routine = routine, owner = owner };
             routines.Add(c);
             Advance(c);
-            return c;
+            return c.done ? null : c; // Unity returns null for a coroutine that ended in its first step
         }
 
         static void Advance(Coroutine c)
@@ -556,7 +556,7 @@ namespace UnityEngine
             if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
             return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
-                || (t.IsDefined(typeof(SerializableAttribute), false) && !typeof(System.Delegate).IsAssignableFrom(t) && !t.IsGenericTypeDefinition);
+                || (t != typeof(object) && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(System.Delegate).IsAssignableFrom(t) && !t.IsGenericTypeDefinition);
         }
 
         internal static void FillNulls(object o, int depth)
