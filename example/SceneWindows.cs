@@ -115,7 +115,7 @@ public static partial class Scene
         Counter(t, "Rubies", Money.MoneyType.Money2);
         var energy = Counter(t, "Energy", Money.MoneyType.Energy);
         var bar = energy.gameObject.AddComponent<Energy>();
-        (bar.processImg, bar.processText) = (energy.processImg, energy.moneyText);
+        (bar.processImg, bar.processText) = (Add<Image>(energy.transform, "EnergyBar100"), energy.moneyText); // its own bar (of 100); the counter's fills to the level's max
         m.energyNextText = Label(energy.transform, "EnergyNext");
         Btn(t, "AddCoinsButton", "钻石换金币", m.OpenMoney2ToMoneyWindow);
         Btn(t, "AddEnergyButton", "钻石换体力", m.OpenMoney2ToEnergyWindow);
@@ -127,7 +127,16 @@ public static partial class Scene
         Btn(t, "DayGiftButton", "超值礼包", m.ShowGameDayGiftWindow);
         Btn(t, "LoginButton", "每日签到", () => GameLoginWindow.Instance.Show());
         Btn(t, "SettingButton", "设置", () => GameSettingWindow.Instance.Show());
-        var mission = Btn(t, "MissionButton", "任务", () => GameMissionWindow.Instance.Show());
+        // Opening the missions opens their shown list anew, so its rows refresh their progress (as a tab switch does).
+        var mission = Btn(t, "MissionButton", "任务", () =>
+        {
+            GameMissionWindow.Instance.Show();
+            foreach (var l in new[] { GameMissionWindow.Instance.day.gameObject, GameMissionWindow.Instance.all.gameObject }.Where(l => l.activeSelf))
+            {
+                l.SetActive(false);
+                l.SetActive(true);
+            }
+        });
         Set(m, "missionRed", Hidden(Label(mission.transform, "MissionRed", "(可领取)").gameObject));
 
         var tm = Node("TimeMoney", t).transform;

@@ -36,7 +36,7 @@ public static partial class Scene
         area.WallU = MakeWall(area.transform, "WallU", "WallU", new Vector2(0, -1), new Vector2(100, 2));
         area.WallD = MakeWall(area.transform, "WallD", "WallD", new Vector2(0, 1), new Vector2(100, 2));
         foreach (var (x, y) in new[] { (-12, 0), (12, 0), (0, 25), (0, -19) })
-            At(Node("DarkWall", area.transform), x, y).gameObject.AddComponent<DarkWall>().gameObject.AddComponent<BoxCollider2D>().size = x == 0 ? new Vector2(60, 6) : new Vector2(6, 60);
+            At(Node("DarkWall", Root.transform), x, y).gameObject.AddComponent<DarkWall>().gameObject.AddComponent<BoxCollider2D>().size = x == 0 ? new Vector2(60, 6) : new Vector2(6, 60);
 
         // The ship.
         var p = Add<Player>(Root.transform, "Player");
@@ -63,9 +63,9 @@ public static partial class Scene
             typeof(Player).GetField(name).SetValue(p, b);
         }
 
-        // The spawner: LevelEnd keeps its first six children.
-        var creater = Add<Creater>(Root.transform, "Creater");
-        for (int i = 1; i <= 6; i++) Node("Fixed" + i, creater.transform);
+        // The spawner sits on the play field: LevelEnd keeps its first six children (the two points and four walls above)
+        // and clears the rest, the fruits, shots and power-ups made in the area.
+        area.gameObject.AddComponent<Creater>();
 
         var bac = Add<Image>(Root.transform, "GameBac");
         bac.gameObject.AddComponent<Animator>();

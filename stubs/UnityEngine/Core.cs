@@ -328,6 +328,7 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.Advance(Step);
+            RunStarts(); // as in Unity, objects made last frame start before the physics step
             FixedStep?.Invoke();
             RunStarts();
             foreach (var mb in behaviours.ToArray())
@@ -355,6 +356,7 @@ namespace UnityEngine
             foreach (var g in objects) { g.destroyed = true; foreach (var c in g.comps) c.destroyed = true; }
             objects.Clear(); behaviours.Clear(); routines.Clear(); invokes.Clear(); destroys.Clear(); prefabs.Clear();
             Time.Reset();
+            Input.SetPointer(false, default);
             Input.EndFrame();
             PlayerPrefs.Reset();
             Resources.Reset();

@@ -7,8 +7,9 @@ namespace UnityEngine
 {
     public class Sprite : Object { }
     public class AudioClip : Object { }
-    public class Material : Object { }
-    public class RenderTexture : Object { }
+    public class Texture : Object { }
+    public class Material : Object { public Texture mainTexture; }
+    public class RenderTexture : Texture { }
 
     public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
 
@@ -84,7 +85,8 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static void Blit(RenderTexture source, RenderTexture dest, Material mat = null) { }
+        // With a material, the source goes in as its _MainTex (mainTexture), as Unity's Blit does.
+        public static void Blit(Texture source, RenderTexture dest, Material mat = null) { if (mat != null) mat.mainTexture = source; }
     }
 
     public static class Gizmos

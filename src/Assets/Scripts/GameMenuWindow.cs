@@ -488,10 +488,10 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         var sd = GameManager.Instance.saveData;
         var gm = GameManager.Instance;
         var now = (DateTime.Now - gm.lastClaimTimeMoney + new TimeSpan(0, 0, (int)(cfg.timeMoney_everySecondGotOne * 0.5f)));
-        gm.TimeMoneyCur = cfg.developDataSet[sd.dLv_coinValue2 - 1].coinValue2 * (ulong)(now.TotalSeconds / cfg.timeMoney_everySecondGotOne);
+        var cap = new TimeSpan(cfg.timeMoney_maxHour, 0, 0);
+        gm.TimeMoneyCur = cfg.developDataSet[sd.dLv_coinValue2 - 1].coinValue2 * (ulong)((cap < now ? cap : now).TotalSeconds / cfg.timeMoney_everySecondGotOne);
 
         timeMoneyValueText.text = NumberT.NumberToSort(gm.TimeMoneyCur);
-        var cap = new TimeSpan(cfg.timeMoney_maxHour, 0, 0);
         var trueCountDown = cap < now ? new TimeSpan(0, 0, 0) : cap - now;
         timeMoneyCountDownText.text = trueCountDown.ToString(@"hh\:mm");
     }

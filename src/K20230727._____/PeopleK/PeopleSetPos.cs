@@ -79,9 +79,8 @@ namespace People
                 {
                     targetObj.transform.rotation = Quaternion.Euler(targetPos.rotation.eulerAngles + new Vector3(roX, roY, roZ));
                 }
-
-                Exit();
             }
+            Exit();
         }
     }
 }

@@ -10,6 +10,8 @@ public abstract class GameLoginWindowBase<T> : GameWindowBase<T> where T : GameL
 {
     public abstract LoginReward[] LoginRewards { get; }
 
+    protected override bool MainGroupManaged => false;
+
     protected abstract void LoginTriggered_Ins(int change);
 
     protected override bool Awake()

@@ -9,10 +9,11 @@ public static class GameWindowManager
 
     public static void ShowWindowManaged<T>(GameWindowBase<T> window, bool closeOthers = true, WindowAniType? showAni = null, WindowAniType? closeAni = null) where T : GameWindowBase<T>
     {
+        var others = openMainGroup.ToList(); // 窗口在Show里自己打开的弹窗不关
         window.Show(showAni);
         if (!closeOthers || !openMainGroup.ContainsKey(window))
             return;
-        foreach (var other in openMainGroup.ToList())
+        foreach (var other in others)
         {
             if (other.Key == window)
                 continue;

@@ -1,0 +1,303 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Jobs 3, 4 and 5: play a level, fail and relive, the finish window.</summary>
+public class LevelTests : GameTest
+{
+    const string Lv1 = "\"dLv_fireSpeed\":1,\"dLv_fireDamage\":1,\"dLv_coinValue\":1,\"dLv_coinValue2\":1";
+    static GameManager GM => GameManager.Instance;
+    static Player Ship => Player.Instance;
+    protected static IEnumerable<VirusCommon> Fruits => Creater.Instance.virusesLive.Where(v => v && v.transform.position.y < 11);
+
+    /// <summary>Holds the finger at a world point (the screen is 1080x1920, the camera shows 10 units up and down).</summary>
+    protected static void PressAt(float x, float y) => Do("press", (540 + x * 96).ToString(), (960 + y * 96).ToString());
+
+    readonly Dictionary<VirusCommon, Vector2> last = new();
+
+    /// <summary>One frame of play: fire held, aim under the lowest fruit up the screen, go only where the ship keeps clear of the fruits for half a second.</summary>
+    void Steer()
+    {
+        var s = (Vector2)Ship.transform.position;
+        var fr = Fruits.Select(v =>
+        {
+            var p = (Vector2)v.transform.position;
+            var vel = last.TryGetValue(v, out var q) && (p - q).magnitude < 0.5f ? (p - q) / Engine.Step : default;
+            last[v] = p;
+            return (p, vel, r: 0.6f * v.SizeLevelNode.localScale.x + 0.45f);
+        }).ToList();
+        float Clear(float x) => Enumerable.Range(0, 16).Min(k =>
+        {
+            var at = new Vector2(s.x + Math.Sign(x - s.x) * Math.Min(k, Math.Abs(x - s.x)), -6);
+            return fr.Select(f => Vector2.Distance(at, f.p + f.vel * (k * Engine.Step)) - f.r).DefaultIfEmpty(9).Min();
+        });
+        var aim = fr.Where(f => f.p.y > s.y + 4).OrderBy(f => f.p.y).Select(f => f.p.x).DefaultIfEmpty(s.x).First();
+        var x0 = Enumerable.Range(-20, 41).Select(i => i * 0.25f).OrderByDescending(x => Math.Min(Clear(x) - Math.Max(0, Math.Abs(x) - 3), 0.8f)).ThenBy(x => Math.Abs(x - aim)).First();
+        PressAt(x0, -6);
+    }
+
+    protected void Play(float seconds, Func<bool> until = null)
+    {
+        for (float t = 0; t < seconds && !(until?.Invoke() ?? false); t += Engine.Step) Steer();
+    }
+
+    /// <summary>Moves the ship onto the lowest fruit in sight until it is hit.</summary>
+    static void Ram(float seconds = 30)
+    {
+        for (float t = 0; t < seconds && Ship.activeState == Player.ActiveState.Game; t += Engine.Step)
+        {
+            var f = Fruits.Where(v => v.transform.position.y < 9).OrderBy(v => v.transform.position.y).FirstOrDefault();
+            if (f) PressAt(f.transform.position.x, Math.Max(f.transform.position.y, -9)); else Engine.Frame();
+        }
+    }
+
+    static void ClickPlay()
+    {
+        Do("click", "PlayButton");
+        Engine.Run(3);
+    }
+
+    [Fact]
+    public void Level1PlayedWithTheFireHeldPasses()
+    {
+        UnityEngine.Random.InitState(1);
+        StartGame();
+        ClickPlay();
+        Assert.Equal(25, Save.Energy);
+        Assert.Contains("PlayHelpInfo", Screen());
+        Do("click", "PlayHelpButton");
+
+        // Releasing the finger slows time and fades in the pause mask; touching again resumes; the ship follows the finger's drag.
+        PressAt(0, -6);
+        Do("release");
+        Engine.Run(0.6f);
+        var w = GamePlayingWindow.Instance;
+        Assert.True(w.pauseMask.enabled);
+        Assert.Equal(0.6f, w.pauseMask.color.a, 2);
+        Assert.Equal(0.2f, Time.timeScale, 2);
+        PressAt(2, -6);
+        Assert.False(w.pauseMask.enabled);
+        Assert.Equal(1, Time.timeScale);
+        PressAt(1, -6);
+        Engine.Run(0.2f);
+        Assert.Equal(-1, Ship.transform.position.x, 1);
+        Do("release");
+        PressAt(-1, -6);
+
+        Play(10);
+        var mid = Screen();
+        Assert.DoesNotContain("LevelCoins: 0\n", mid);
+        Assert.DoesNotContain("剩余水果100%", mid);
+        Play(180, () => GameFinishWindow.Instance.logicOpenState);
+        Do("release");
+        Engine.Run(1);
+        var coins = GM.moneyCurCurLevel;
+        var fin = Screen();
+        Assert.True(coins > 0);
+        Assert.Contains("过关成功!", fin);
+        Assert.Contains("(FinishClaimButton) 领取 " + coins, fin);
+        Assert.Contains("Tips: ", fin);
+        Assert.Equal(2, Save.curLevel);
+
+        Do("click", "FinishClaimButton");
+        Engine.Run(2);
+        Assert.Equal(coins, Save.Money);
+        var menu = Screen();
+        Assert.Contains("[GameMenuWindow]", menu);
+        Assert.Contains("LevelCur: 2", menu);
+        NoErrors();
+    }
+
+    /// <summary>Plays from the menu until a fruit hits the ship; the relive window then shows.</summary>
+    void PlayAndCrash()
+    {
+        Do("release");
+        ClickPlay();
+        PressAt(0, -6);
+        Ram();
+        Engine.Run(3.5f);
+        Assert.Contains("[GameReliveWindow]", Screen());
+    }
+
+    [Fact]
+    public void FruitOnTheShipOffersReliveByAdOrRubiesElseTheLevelFails()
+    {
+        StartGame("{\"energy\":15,\"newPlayerHelpFin\":true," + Lv1 + "}");
+
+        // By ad: the ship flies on under a shield, which takes the next hit.
+        PlayAndCrash();
+        Do("click", "ReliveAdButton");
+        Assert.DoesNotContain("[GameReliveWindow]", Screen());
+        Assert.Equal(Player.ActiveState.Game, Ship.activeState);
+        Assert.True(Ship.shield.gameObject.activeSelf);
+        Ram(3);
+        Assert.Equal(Player.ActiveState.Game, Ship.activeState);
+        Do("click", "GiveUpButton");
+        Engine.Run(3);
+        Assert.Contains("挑战失败", Screen());
+        Do("click", "FinishClaimButton");
+        Engine.Run(2);
+        Do("click", "LoginCloseButton"); // the first day's check-in waits for the first level's end
+
+        // By rubies: none, so "钻石不足" and the ruby ad window; its 5 rubies pay the relive.
+        PlayAndCrash();
+        Do("click", "ReliveRubyButton");
+        Assert.Contains("提示: 钻石不足", Screen());
+        Do("click", "BuyMoney2AdButton");
+        Assert.Equal(2, Save.Money2);
+        Assert.Equal(Player.ActiveState.Game, Ship.activeState);
+        Assert.DoesNotContain("[GameReliveWindow]", Screen());
+        Do("click", "GiveUpButton");
+        Engine.Run(3);
+        Do("click", "FinishClaimButton");
+        Engine.Run(2);
+
+        // The countdown runs out: the level fails.
+        PlayAndCrash();
+        Engine.Run(7);
+        Assert.Contains("挑战失败", Screen());
+        Do("click", "FinishClaimButton");
+        Engine.Run(2);
+
+        // No energy left: "体力不足" and the ruby→energy window.
+        Assert.Equal(0, Save.Energy);
+        Do("click", "PlayButton");
+        Assert.Contains("提示: 体力不足", Screen());
+        Assert.Contains("[GameMoney2WindowToEnergy]", Screen());
+        Assert.DoesNotContain("[GamePlayingWindow]", Screen());
+        NoErrors();
+    }
+
+    /// <summary>Plays a level from the menu for a while, then passes it with the debug button; returns the coins picked up.</summary>
+    ulong PlayThenPass(float seconds)
+    {
+        Do("release");
+        ClickPlay();
+        if (Screen().Contains("[GameFruitInfoWindow]")) Do("click", "FruitInfoOkButton");
+        PressAt(0, -6);
+        Play(seconds);
+        Do("click", "TestPassLevelButton");
+        Engine.Run(1);
+        Assert.Contains("过关成功!", Screen());
+        return GM.moneyCurCurLevel;
+    }
+
+    [Fact]
+    public void FinishWindowPaysTheLevelCoinsOnceThriceOrByTheLuckyWheel()
+    {
+        UnityEngine.Random.InitState(2);
+        StartGame("{\"energy\":30,\"newPlayerHelpFin\":true," + Lv1 + "}");
+
+        var coins = PlayThenPass(6);
+        var money = Save.Money;
+        Assert.Contains("(FinishClaimButton) 领取 " + coins, Screen());
+        Do("click", "FinishClaimButton");
+        Engine.Run(2);
+        Assert.Equal(money + coins, Save.Money);
+        Assert.Contains("LevelCur: 2", Screen());
+        Do("click", "LoginCloseButton");
+
+        coins = PlayThenPass(6);
+        money = Save.Money;
+        Assert.Contains("(FinishClaim3XButton) 3倍领取 " + coins * 3, Screen());
+        Do("click", "FinishClaim3XButton");
+        Engine.Run(3);
+        Assert.Equal(money + coins * 3, Save.Money);
+        Assert.Contains("LevelCur: 3", Screen());
+
+        for (int i = 0; i < 2; i++)
+        {
+            PlayThenPass(0);
+            Do("click", "FinishClaimButton");
+            Engine.Run(2);
+        }
+
+        // Level 5 opens with the fruit info window, which holds the level until closed.
+        Do("release");
+        ClickPlay();
+        Assert.Contains("FruitName: 三分水果", Screen());
+        Assert.Equal(0, Time.timeScale);
+        Do("click", "FruitInfoOkButton");
+        Assert.Equal(1, Time.timeScale);
+        PressAt(0, -6);
+        Play(6);
+
+        // The fifth finish window offers the lucky wheel instead of ×3: the level's coins times the wheel's pick.
+        Do("click", "TestPassLevelButton");
+        Engine.Run(1);
+        coins = GM.moneyCurCurLevel;
+        money = Save.Money;
+        Console.Error.WriteLine(Screen());
+        Assert.DoesNotContain("FinishClaim3XButton", Screen());
+        Do("click", "FinishLuckyButton");
+        var wheel = Screen();
+        Console.Error.WriteLine(wheel);
+        Assert.Contains("[GameRandomGiftWindow]", wheel);
+        var gift = ulong.Parse(System.Text.RegularExpressions.Regex.Match(wheel, @"Gift1: X(\d+)").Groups[1].Value);
+        Engine.Run(3.1f);
+        Assert.Equal(money + coins * gift, Save.Money);
+        Engine.Run(3.5f);
+        Console.Error.WriteLine(Screen());
+        Assert.Contains("LevelCur: 6", Screen());
+        NoErrors();
+    }
+
+    [Fact]
+    public void WaveSharesOutAThirdOfTheLevelAndSplitsHalveHpAndCoins()
+    {
+        UnityEngine.Random.InitState(3);
+        StartGame("{\"newPlayerHelpFin\":true," + Lv1 + "}");
+        Do("click", "PlayButton");
+        PressAt(0, -6);
+        Do("release"); // in the level's first seconds this only stops the fire
+        Engine.Run(2.5f);
+
+        // Level 1 holds 15×40 + 50 = 650 HP; the first wave brings a third of it, each fruit's share of HP and coins over its size.
+        var c = Creater.Instance;
+        Assert.Equal(650, c.levelLeft.y);
+        var wave = c.virusesLive.ToList();
+        Assert.All(wave, v => Assert.True(v.gameObject.activeSelf && v.Hp == v.MaxHP && v.MaxHP >= 1));
+        var hp = wave.Sum(v => (long)v.MaxHP * v.SizeLevel);
+        Assert.InRange(hp, 217, 217 + wave.Sum(v => v.SizeLevel));
+        Assert.InRange(wave.Sum(v => (long)v.DropMoney * v.SizeLevel), 84 - wave.Sum(v => v.SizeLevel), 84 + wave.Count);
+
+        // Shot down, a big fruit pays its coins and splits in two of the next size down, each with half its HP and coins (rounded up).
+        var big = wave.First(v => v.SizeLevel > 1);
+        var (max, drop, fx, size) = (big.MaxHP, big.DropMoney, big.DropEffectCount, big.SizeLevel);
+        big.Damage(big.Hp);
+        Engine.Frame();
+        Assert.False(big);
+        var halves = c.virusesLive.Except(wave).ToList();
+        Assert.Equal(2, halves.Count);
+        Assert.All(halves, h => Assert.Equal((size - 1, (max + 1) / 2, (max + 1) / 2, (drop + 1) / 2, (fx + 1) / 2), (h.SizeLevel, h.Hp, h.MaxHP, h.DropMoney, h.DropEffectCount)));
+        Assert.Equal(650 - max, c.levelLeft.x);
+
+        // A smallest one just drops its coins; the level's counter shows them all.
+        var one = wave.First(v => v.SizeLevel == 1);
+        drop += one.DropMoney;
+        one.Damage(one.Hp);
+        Engine.Run(1.5f);
+        Assert.False(one);
+        Assert.Equal(drop, GM.moneyCurCurLevel);
+        Assert.Contains("LevelCoins: " + drop, Screen());
+        NoErrors();
+    }
+
+    [Fact]
+    public void DifficultyOffsetScalesTheLevelHpWithinItsRange()
+    {
+        foreach (var (start, pass, after) in new[] { (1.48f, true, 1.5f), (0.85f, false, 0.8f), (0.85f, true, 1f) })
+        {
+            Engine.Clear();
+            StartGame("{\"newPlayerHelpFin\":true,\"hardLvOffsetHP\":" + start + "," + Lv1 + "}");
+            ClickPlay();
+            Assert.Equal(650 * start, Creater.Instance.levelLeft.y, 2);
+            Do("click", pass ? "TestPassLevelButton" : "GiveUpButton");
+            Engine.Run(3);
+            Assert.Equal(after, Save.HardLvOffsetHP, 3);
+        }
+        NoErrors();
+    }
+}

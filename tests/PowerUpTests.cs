@@ -1,0 +1,404 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+using Object = UnityEngine.Object;
+using T = ToolItem.ToolType;
+
+/// <summary>Jobs 8 and 9: power-ups dropped by fruits, their buffs and the wingman; the fruit skills.</summary>
+public class PowerUpTests : GameTest, IDisposable
+{
+    readonly ITestOutputHelper o;
+    public PowerUpTests(ITestOutputHelper o) => this.o = o;
+    readonly float chance = GameConfig.Instance.toolItemChance;
+    void IDisposable.Dispose() { GameConfig.Instance.toolItemChance = chance; Dispose(); }
+
+    // Starts a level; the ship stands at (0,-6) and fires straight up (the Play press holds it down).
+    void Play(int level = 1, bool shield = true)
+    {
+        GameConfig.Instance.toolItemChance = 0; // no other power-ups
+        StartGame("{\"energy\":30,\"newPlayerHelpFin\":true,\"curLevel\":" + level + ",\"dLv_fireSpeed\":1,\"dLv_fireDamage\":1,\"dLv_coinValue\":1,\"dLv_coinValue2\":1}");
+        Do("click", "PlayButton");
+        Engine.Run(1);
+        if (shield) PickUp(T.shield);
+        Engine.Frame();
+    }
+    static Player Ship => Player.Instance;
+    static void Press(Vector3 world) => Do("press", (540 + 96 * world.x) + "", (960 + 96 * world.y) + "");
+    static void PickUp(T type) => GameConfig.Instance.toolItems.First(i => i.toolItem.toolType == type).toolItem.CreateObjInGameArea(Ship.transform.position);
+    // The buff's bar (null while hidden).
+    static float? Bar(T type)
+    {
+        var ui = ((GamePlayingWindow.BuffStr)typeof(GamePlayingWindow).GetField(type + "").GetValue(GamePlayingWindow.Instance)).buffUI;
+        return ui.gameObject.activeInHierarchy ? ui.fillAmount : null;
+    }
+
+    // The ship's speed when dragged.
+    static float ShipSpeed()
+    {
+        var p = Ship.transform.position;
+        Press(p);
+        Press(p + Vector3.right * (p.x > 0 ? -4 : 4));
+        p = Ship.transform.position;
+        Engine.Run(0.1f);
+        return (p - Ship.transform.position).magnitude / 0.1f;
+    }
+
+    // Steers the ship under a fruit until the shots kill it (it leaves the level's live fruits).
+    static void Shoot(VirusCommon v)
+    {
+        Press(Ship.transform.position);
+        for (int i = 0; i < 60 && Creater.Instance.virusesLive.Contains(v); i++) Press(new Vector3(v.transform.position.x, -6));
+        Assert.DoesNotContain(v, Creater.Instance.virusesLive);
+    }
+
+    // Bullets fired within a second.
+    static List<Collision_Bullet> Shots()
+    {
+        var old = Object.FindObjectsOfType<Collision_Bullet>();
+        var seen = new HashSet<Collision_Bullet>();
+        for (int i = 0; i < 30; i++) { Engine.Frame(); seen.UnionWith(Object.FindObjectsOfType<Collision_Bullet>()); }
+        return seen.Except(old).ToList();
+    }
+
+    // A fruit of the prefab registered as Virus/<name>, placed in the running level through Creater.
+    static VirusCommon Spawn(string name, float x, float y, int size = 2, ulong hp = 1000)
+    {
+        var c = Creater.Instance;
+        c.virusesUseTest = new List<VirusCommon> { Resources.Load<VirusCommon>("Virus/" + name) };
+        var v = c.CreateIns();
+        c.virusesUseTest.Clear();
+        (v.SizeLevel, v.Hp, v.MaxHP, v.inGameArea) = (size, hp, hp, true);
+        v.transform.position = new Vector3(x, y);
+        v.gameObject.SetActive(true);
+        c.VirusBorn(v);
+        return v;
+    }
+    static List<VirusCommon> Live<S>() => Creater.Instance.virusesLive.Where(v => v && v.GetComponent<S>() != null).ToList();
+
+    [Fact]
+    public void FruitsDropPowerUpsThatBounceVanishAndBuffTheShip()
+    {
+        UnityEngine.Random.InitState(3);
+        Play();
+        GameConfig.Instance.toolItemChance = 1;
+        var seen = new Dictionary<ToolItem, List<Vector3>>();
+        void Frame()
+        {
+            Engine.Frame();
+            foreach (var t in Object.FindObjectsOfType<ToolItem>().Where(t => t.gameObject.activeInHierarchy))
+                (seen.TryGetValue(t, out var l) ? l : seen[t] = new List<Vector3>()).Add(t.transform.position);
+        }
+        while (seen.Count == 0) Frame();
+        var item = seen.Keys.First();
+        Assert.Equal("ToolItem_fireSpeedAdd(Clone)", item.name); // level 1 drops the first of GameConfig.toolItems
+        Assert.Null(Bar(T.fireSpeedAdd));
+        Press(Ship.transform.position);
+        for (int i = 0; i < 30 && item; i++) { Press(item.transform.position); Frame(); }
+        Assert.Contains("Buff: 射速提升", Screen());
+        Do("press", "540", "384");
+        for (int i = 0; i < 30 * 10; i++) Frame();
+        var cfg = GameConfig.Instance;
+        Assert.InRange(seen.Count, cfg.toolItem_maxLevelDrop, cfg.toolItem_maxLevelDrop + 1); // a double drop may pass the cap by one
+        Assert.Empty(Object.FindObjectsOfType<ToolItem>());
+        Assert.All(seen.Values, p => Assert.InRange(p.Count, 1, 30 * 9.5f)); // gone after their reminder
+        Assert.Contains(seen.Values, p => p.Count >= 30 * (cfg.toolItemRemindAfter + cfg.toolItemDisappearAfterRemind) - 1);
+        Assert.All(seen.Values, p => Assert.InRange(p.Max(v => Mathf.Abs(v.x)), 0, 5.4f)); // kept in by the side walls
+        Assert.Contains(seen.Values, p => p.Max(v => Mathf.Abs(v.x)) > 5 && Mathf.Abs(p.Last().x) < 4); // and bounced back
+        NoErrors();
+    }
+
+    [Theory]
+    [InlineData(T.fireSpeedAdd, 30, 1, false, false)]
+    [InlineData(T.fireDamageAdd, 4, 2, false, false)]
+    [InlineData(T.moneyShot, 4, 1, true, false)]
+    [InlineData(T.forceHit, 4, 1, false, true)]
+    public void ShotPowerUpsChangeTheShotsUntilTheBarRunsOut(T type, int perSecond, float damage, bool gold, bool hitBack)
+    {
+        Play();
+        PickUp(type);
+        Engine.Run(4);
+        Assert.InRange(Bar(type).Value, 0.55f, 0.65f);
+        var shots = Shots();
+        o.WriteLine(shots.Count + " " + string.Join(",", shots.Select(b => b.name)));
+        Assert.InRange(shots.Count, perSecond - 1, perSecond);
+        Assert.All(shots, b => Assert.Equal((damage, gold, hitBack), (b.DamageP, b.hitInsMoneyForPlayer, b.hitBack)));
+        PickUp(T.shield);
+        Engine.Run(5.1f);
+        Assert.Null(Bar(type));
+        shots = Shots();
+        Assert.InRange(shots.Count, 3, 4);
+        Assert.All(shots, b => Assert.Equal((1f, false, false), (b.DamageP, b.hitInsMoneyForPlayer, b.hitBack)));
+        NoErrors();
+    }
+
+    [Theory]
+    [InlineData(T.virusSlow, 0.2f, 1f)]
+    [InlineData(T.virusFast, 1.7f, 1f)]
+    [InlineData(T.virusBig, 1f, 1.5f)]
+    public void FruitPowerUpsChangeFruitSpeedOrSizeUntilTheBarRunsOut(T type, float speed, float size)
+    {
+        Play();
+        var v = Spawn("Virus", 3, 3);
+        var z0 = v.SizeLevelNode.localScale.x;
+        var s0 = GameConfig.Instance.virusBaseSpeed * GameConfig.Instance.virusSizeLevels[1].speedP;
+        (float, float) Probe() => (Spawn("Virus", 3, 3).SpeedCur / s0, v.SizeLevelNode.localScale.x / z0); // a new fruit's speed, an old one's size
+        PickUp(type);
+        Engine.Run(1);
+        Assert.Equal((speed, size), Probe(), new Near());
+        PickUp(T.shield);
+        Engine.Run(9.2f);
+        Assert.Null(Bar(type));
+        Assert.Equal((1f, 1f), Probe(), new Near());
+        NoErrors();
+    }
+    class Near : IEqualityComparer<(float, float)>
+    {
+        public bool Equals((float, float) a, (float, float) b) => Mathf.Abs(a.Item1 - b.Item1) < 1e-3f && Mathf.Abs(a.Item2 - b.Item2) < 1e-3f;
+        public int GetHashCode((float, float) a) => 0;
+    }
+
+    [Fact]
+    public void SlowShipPowerUpSlowsTheShipUntilTheBarRunsOut()
+    {
+        Play();
+        Assert.Equal(30, ShipSpeed(), 1);
+        PickUp(T.playerSlow);
+        Engine.Run(1);
+        Assert.Equal(9, ShipSpeed(), 1);
+        PickUp(T.shield);
+        Engine.Run(9.2f);
+        Assert.Null(Bar(T.playerSlow));
+        Assert.Equal(30, ShipSpeed(), 1);
+        NoErrors();
+    }
+
+    [Fact]
+    public void ShieldKeepsTheShipAliveUntilTheBarRunsOut()
+    {
+        Play();
+        Assert.NotNull(Bar(T.shield));
+        Spawn("Virus", 0, -5.2f);
+        Engine.Run(1);
+        Assert.Equal(Player.ActiveState.Game, Ship.activeState);
+        Engine.Run(9.2f);
+        Assert.Null(Bar(T.shield));
+        Spawn("Virus", 0, -5.2f);
+        Engine.Run(4);
+        Assert.Equal(Player.ActiveState.LoseControl, Ship.activeState);
+        Assert.Contains("[GameReliveWindow]", Screen());
+        NoErrors();
+    }
+
+    [Fact]
+    public void WingmanFliesInFiresBesideTheShipAndLeaves()
+    {
+        Play();
+        PickUp(T.wingman);
+        Engine.Run(1.5f);
+        var ai = GamePlayingWindow.Instance.aiIns;
+        Assert.True(Vector3.Distance(ai.transform.position, Ship.wingmanPos.position) < 0.1f);
+        PickUp(T.shield);
+        var shots = Shots();
+        Assert.InRange(2 * shots.Count(b => Mathf.Abs(b.transform.position.x - ai.FirePoint.position.x) < 0.1f), shots.Count - 1, shots.Count + 1);
+        Engine.Run(10);
+        Assert.Null(Bar(T.wingman));
+        Assert.False(ai);
+        NoErrors();
+    }
+
+    [Fact]
+    public void LaterLevelsBringTheSkillFruits()
+    {
+        var paths = GameConfig.Instance.virusPaths;
+        for (int k = 1; k <= 12; k++)
+        {
+            Engine.Clear();
+            Play(5 * k + 1, false);
+            Assert.Equal("Virus/" + Creater.Instance.virusesUse[0].name, paths[k]);
+            Assert.NotNull(Creater.Instance.virusesUse[0].GetComponent(typeof(VirusAttrBase).Assembly.GetType(paths[k].Substring(6))));
+            Assert.NotEmpty(Creater.Instance.virusesLive);
+        }
+        NoErrors();
+    }
+
+    [Fact]
+    public void EatSwallowsASmallerFruit()
+    {
+        Play();
+        var eater = Spawn("VirusEat", -3, 2);
+        var small = Spawn("Virus", 3, 2, 1);
+        Engine.Run(8.2f); // the skill cools down first
+        small.transform.position = eater.transform.position + Vector3.right * 0.8f;
+        var hp = small.Hp;
+        Engine.Run(1);
+        Assert.False(small);
+        var born = Live<VirusEat>().Single(v => v != eater);
+        Assert.Equal((2, hp), (born.SizeLevel, born.Hp));
+        NoErrors();
+    }
+
+    [Fact]
+    public void FollowChasesTheShip()
+    {
+        Play();
+        var f = Spawn("VirusFollow", 3, -6);
+        Engine.Run(1);
+        Assert.True(Vector3.Distance(f.transform.position, Ship.transform.position) < 2.2f);
+        Assert.True(f.GetComponentsInChildren<ParticleSystem>().Single(p => p.name.StartsWith("FollowTail")).isPlaying);
+        NoErrors();
+    }
+
+    [Fact]
+    public void HealHealsNeighboursAlongItsLines()
+    {
+        Play();
+        PickUp(T.virusSlow); // so they stay close
+        var heal = Spawn("VirusHeal", 3, 3);
+        var n = new[] { Spawn("Virus", 3.5f, 3), Spawn("Virus", 2.5f, 3) };
+        Engine.Run(1.2f);
+        Assert.All(n, v => Assert.True(v.Hp > 1000));
+        Assert.Equal(1000ul, heal.Hp);
+        Assert.True(heal.GetComponentsInChildren<LineRenderer>().Count(l => l.positionCount == 2) >= 2);
+        NoErrors();
+    }
+
+    [Fact]
+    public void HealSelfHealsItself()
+    {
+        Play();
+        var v = Spawn("VirusHealSelf", 3, 3, 2, 100);
+        Engine.Run(1.1f);
+        Assert.Equal(130ul, v.Hp);
+        NoErrors();
+    }
+
+    [Fact]
+    public void JokerChangesSize()
+    {
+        Play();
+        var v = Spawn("VirusJoker", 3, 3, 1);
+        var sizes = GameConfig.Instance.virusSizeLevels;
+        Assert.Equal(sizes[0].scale, v.SizeLevelNode.localScale.x, 3);
+        Engine.Run(8.2f);
+        Assert.Equal(sizes[1].scale, v.SizeLevelNode.localScale.x, 3);
+        Engine.Run(5);
+        Assert.Equal(sizes[0].scale, v.SizeLevelNode.localScale.x, 3);
+        NoErrors();
+    }
+
+    [Fact]
+    public void SlowSlowsTheShipNearby()
+    {
+        Play();
+        var v = Spawn("VirusSlow", -3, 4);
+        Engine.Frame();
+        Assert.Equal(30, ShipSpeed(), 1);
+        v.transform.position = Ship.transform.position + new Vector3(1, 1);
+        Engine.Frame();
+        Assert.Equal(2, v.GetComponent<VirusSlow>().lr_ins.positionCount);
+        Assert.Equal(15, ShipSpeed(), 1);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Splite3SplitsInThree()
+    {
+        Play();
+        var v = Spawn("VirusSplite3", 0, 0, 2, 1);
+        Shoot(v);
+        Assert.False(v);
+        Assert.Equal(3, Live<VirusSplite3>().Count(c => c.SizeLevel == 1));
+        NoErrors();
+    }
+
+    [Fact]
+    public void SportSprints()
+    {
+        Play();
+        var v = Spawn("VirusSport", 3, 3);
+        var sport = v.GetComponent<VirusSport>();
+        Engine.Run(5.1f);
+        Assert.Equal(2.5f, v.speedsBuff.TotalValueMultiply);
+        Assert.True(sport.ps.isPlaying);
+        Engine.Run(1.5f);
+        Assert.Equal(1, v.speedsBuff.TotalValueMultiply);
+        Assert.False(sport.ps.isPlaying);
+        NoErrors();
+    }
+
+    [Fact]
+    public void TeamLinksNeighbours()
+    {
+        Play();
+        PickUp(T.virusSlow); // so they stay close
+        var team = Spawn("VirusTeam", 3, 3);
+        var m = Spawn("Virus", 4.5f, 3);
+        Engine.Run(1);
+        var link = team.GetComponent<VirusTeam>().usedLinks.Single(l => l.virus == m).linkPoint;
+        Engine.Run(1);
+        Assert.True(Vector3.Distance(m.transform.position, link.position) < 0.15f);
+        NoErrors();
+    }
+
+    [Fact]
+    public void BoomExplodesAfterItDies()
+    {
+        Play(shield: false);
+        var b = Spawn("VirusBoom", 0, 0, 1, 1);
+        Shoot(b);
+        Press(b.transform.position + Vector3.down * 1.2f);
+        Engine.Run(0.8f);
+        Assert.True(b);
+        Assert.Equal(Player.ActiveState.Game, Ship.activeState);
+        Engine.Run(0.3f);
+        Assert.False(b);
+        Assert.Equal(Player.ActiveState.LoseControl, Ship.activeState);
+        NoErrors();
+    }
+
+    [Fact]
+    public void CollisionBouncesOffAnother()
+    {
+        Play();
+        var m = Spawn("Virus", 0, 2);
+        Engine.Run(0.6f);
+        var c = Spawn("VirusCollision", m.transform.position.x + 0.8f, m.transform.position.y);
+        Engine.Run(0.1f);
+        Assert.True(c.MoveDir.x > 0.95f); // sent away to the right: no fall or wall turns a fruit so flat
+        NoErrors();
+    }
+
+    [Fact]
+    public void CreaterSpawnsSmallFruits()
+    {
+        Play();
+        var c = Spawn("VirusCreater", 3, 3);
+        Engine.Run(5.1f);
+        Assert.Single(Live<VirusCreater>(), v => v != c);
+        Engine.Run(1.7f);
+        Assert.Equal(3, Live<VirusCreater>().Count(v => v != c && v.SizeLevel == 1 && v.MaxHP == 100));
+        Do("click", "TestPassLevelButton");
+        Engine.Run(3);
+        Do("click", "FinishClaimButton");
+        Engine.Run(3);
+        Assert.Empty(Object.FindObjectsOfType<VirusCommon>()); // they go with the level
+        NoErrors();
+    }
+
+    [Fact]
+    public void DarkWallTakesAwayStrayFruits()
+    {
+        Play();
+        var left = Creater.Instance.levelLeft.x;
+        var v = Spawn("Virus", -12, 0, 2, 10);
+        Engine.Frame();
+        Assert.False(v);
+        Assert.DoesNotContain(v, Creater.Instance.virusesLive);
+        Assert.True(Creater.Instance.levelLeft.x < left);
+        NoErrors();
+    }
+}
