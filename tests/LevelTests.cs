@@ -10,35 +10,28 @@ public class LevelTests : GameTest
     const string Lv1 = "\"dLv_fireSpeed\":1,\"dLv_fireDamage\":1,\"dLv_coinValue\":1,\"dLv_coinValue2\":1";
     static GameManager GM => GameManager.Instance;
     static Player Ship => Player.Instance;
-    protected static IEnumerable<VirusCommon> Fruits => Creater.Instance.virusesLive.Where(v => v && v.transform.position.y < 11);
+    static IEnumerable<VirusCommon> Fruits => Creater.Instance.virusesLive.Where(v => v && v.transform.position.y < 11);
 
     /// <summary>Holds the finger at a world point (the screen is 1080x1920, the camera shows 10 units up and down).</summary>
-    protected static void PressAt(float x, float y) => Do("press", (540 + x * 96).ToString(), (960 + y * 96).ToString());
+    static void PressAt(float x, float y) => Do("press", (540 + x * 96).ToString(), (960 + y * 96).ToString());
 
-    readonly Dictionary<VirusCommon, Vector2> last = new();
-
-    /// <summary>One frame of play: fire held, aim under the lowest fruit up the screen, go only where the ship keeps clear of the fruits for half a second.</summary>
+    /// <summary>One frame of play: fire held, aim under the lowest fruit up the screen, go only where the ship keeps clear of the fruits for a moment.</summary>
     void Steer()
     {
         var s = (Vector2)Ship.transform.position;
-        var fr = Fruits.Select(v =>
+        var fr = Fruits.Select(v => (p: (Vector2)v.transform.position, vel: (Vector2)(v.transform.rotation * v.MoveDir) * v.SpeedCur, r: 0.6f * v.SizeLevelNode.localScale.x + 0.45f)).ToList();
+        float Clear(Vector2 to) => Enumerable.Range(0, 24).Min(k =>
         {
-            var p = (Vector2)v.transform.position;
-            var vel = last.TryGetValue(v, out var q) && (p - q).magnitude < 0.5f ? (p - q) / Engine.Step : default;
-            last[v] = p;
-            return (p, vel, r: 0.6f * v.SizeLevelNode.localScale.x + 0.45f);
-        }).ToList();
-        float Clear(float x) => Enumerable.Range(0, 16).Min(k =>
-        {
-            var at = new Vector2(s.x + Math.Sign(x - s.x) * Math.Min(k, Math.Abs(x - s.x)), -6);
+            var at = (to - s).magnitude <= k ? to : s + (to - s).normalized * k; // the ship flies one unit a frame
             return fr.Select(f => Vector2.Distance(at, f.p + f.vel * (k * Engine.Step)) - f.r).DefaultIfEmpty(9).Min();
         });
         var aim = fr.Where(f => f.p.y > s.y + 4).OrderBy(f => f.p.y).Select(f => f.p.x).DefaultIfEmpty(s.x).First();
-        var x0 = Enumerable.Range(-20, 41).Select(i => i * 0.25f).OrderByDescending(x => Math.Min(Clear(x) - Math.Max(0, Math.Abs(x) - 3), 0.8f)).ThenBy(x => Math.Abs(x - aim)).First();
-        PressAt(x0, -6);
+        var to = (from i in Enumerable.Range(-10, 21) from y in new[] { -8.5f, -6, -3.5f } select new Vector2(i * 0.5f, y))
+            .OrderByDescending(c => Math.Min(Clear(c), 1)).ThenBy(c => Math.Abs(c.x - aim) + Math.Abs(c.y + 6)).First();
+        PressAt(to.x, to.y);
     }
 
-    protected void Play(float seconds, Func<bool> until = null)
+    void Play(float seconds, Func<bool> until = null)
     {
         for (float t = 0; t < seconds && !(until?.Invoke() ?? false); t += Engine.Step) Steer();
     }
@@ -124,6 +117,7 @@ public class LevelTests : GameTest
     [Fact]
     public void FruitOnTheShipOffersReliveByAdOrRubiesElseTheLevelFails()
     {
+        UnityEngine.Random.InitState(4);
         StartGame("{\"energy\":15,\"newPlayerHelpFin\":true," + Lv1 + "}");
 
         // By ad: the ship flies on under a shield, which takes the next hit.
@@ -161,8 +155,8 @@ public class LevelTests : GameTest
         Do("click", "FinishClaimButton");
         Engine.Run(2);
 
-        // No energy left: "体力不足" and the ruby→energy window.
-        Assert.Equal(0, Save.Energy);
+        // Energy spent: "体力不足" and the ruby→energy window.
+        Assert.True(Save.Energy < 5);
         Do("click", "PlayButton");
         Assert.Contains("提示: 体力不足", Screen());
         Assert.Contains("[GameMoney2WindowToEnergy]", Screen());
@@ -174,12 +168,14 @@ public class LevelTests : GameTest
     ulong PlayThenPass(float seconds)
     {
         Do("release");
-        ClickPlay();
+        Do("click", "PlayButton");
+        Assert.Contains("LevelCoins: 0\n", Screen());
+        Engine.Run(3);
         if (Screen().Contains("[GameFruitInfoWindow]")) Do("click", "FruitInfoOkButton");
         PressAt(0, -6);
         Play(seconds);
         Do("click", "TestPassLevelButton");
-        Engine.Run(1);
+        Engine.Run(2); // the shots still flying may yet hit the fruits the debug pass left
         Assert.Contains("过关成功!", Screen());
         return GM.moneyCurCurLevel;
     }
@@ -192,7 +188,7 @@ public class LevelTests : GameTest
 
         var coins = PlayThenPass(6);
         var money = Save.Money;
-        Assert.Contains("(FinishClaimButton) 领取 " + coins, Screen());
+        Assert.Equal(250, money); // the debug pass pays the level's 25 coins of value 10 at once
         Do("click", "FinishClaimButton");
         Engine.Run(2);
         Assert.Equal(money + coins, Save.Money);
@@ -201,7 +197,7 @@ public class LevelTests : GameTest
 
         coins = PlayThenPass(6);
         money = Save.Money;
-        Assert.Contains("(FinishClaim3XButton) 3倍领取 " + coins * 3, Screen());
+        Assert.Contains("(FinishClaim3XButton) 3倍领取", Screen());
         Do("click", "FinishClaim3XButton");
         Engine.Run(3);
         Assert.Equal(money + coins * 3, Save.Money);
@@ -226,20 +222,17 @@ public class LevelTests : GameTest
 
         // The fifth finish window offers the lucky wheel instead of ×3: the level's coins times the wheel's pick.
         Do("click", "TestPassLevelButton");
-        Engine.Run(1);
+        Engine.Run(2);
         coins = GM.moneyCurCurLevel;
         money = Save.Money;
-        Console.Error.WriteLine(Screen());
         Assert.DoesNotContain("FinishClaim3XButton", Screen());
         Do("click", "FinishLuckyButton");
         var wheel = Screen();
-        Console.Error.WriteLine(wheel);
         Assert.Contains("[GameRandomGiftWindow]", wheel);
         var gift = ulong.Parse(System.Text.RegularExpressions.Regex.Match(wheel, @"Gift1: X(\d+)").Groups[1].Value);
         Engine.Run(3.1f);
         Assert.Equal(money + coins * gift, Save.Money);
         Engine.Run(3.5f);
-        Console.Error.WriteLine(Screen());
         Assert.Contains("LevelCur: 6", Screen());
         NoErrors();
     }

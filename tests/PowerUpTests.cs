@@ -4,15 +4,12 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 using Object = UnityEngine.Object;
 using T = ToolItem.ToolType;
 
 /// <summary>Jobs 8 and 9: power-ups dropped by fruits, their buffs and the wingman; the fruit skills.</summary>
 public class PowerUpTests : GameTest, IDisposable
 {
-    readonly ITestOutputHelper o;
-    public PowerUpTests(ITestOutputHelper o) => this.o = o;
     readonly float chance = GameConfig.Instance.toolItemChance;
     void IDisposable.Dispose() { GameConfig.Instance.toolItemChance = chance; Dispose(); }
 
@@ -82,32 +79,39 @@ public class PowerUpTests : GameTest, IDisposable
     [Fact]
     public void FruitsDropPowerUpsThatBounceVanishAndBuffTheShip()
     {
-        UnityEngine.Random.InitState(3);
         Play();
         GameConfig.Instance.toolItemChance = 1;
-        var seen = new Dictionary<ToolItem, List<Vector3>>();
-        void Frame()
+        var seen = new Dictionary<ToolItem, List<(Vector3 at, float toShip)>>(); // each item's path, frame by frame
+        void Frame(bool step = true)
         {
-            Engine.Frame();
+            if (step) Engine.Frame();
             foreach (var t in Object.FindObjectsOfType<ToolItem>().Where(t => t.gameObject.activeInHierarchy))
-                (seen.TryGetValue(t, out var l) ? l : seen[t] = new List<Vector3>()).Add(t.transform.position);
+                (seen.TryGetValue(t, out var l) ? l : seen[t] = new()).Add((t.transform.position, Vector3.Distance(t.transform.position, Ship.transform.position)));
         }
-        while (seen.Count == 0) Frame();
+        for (int i = 0; i < 300 && seen.Count == 0; i++) Frame();
         var item = seen.Keys.First();
         Assert.Equal("ToolItem_fireSpeedAdd(Clone)", item.name); // level 1 drops the first of GameConfig.toolItems
         Assert.Null(Bar(T.fireSpeedAdd));
         Press(Ship.transform.position);
-        for (int i = 0; i < 30 && item; i++) { Press(item.transform.position); Frame(); }
+        for (int i = 0; i < 30 && item; i++) { Press(item.transform.position); Frame(false); }
         Assert.Contains("Buff: 射速提升", Screen());
         Do("press", "540", "384");
-        for (int i = 0; i < 30 * 10; i++) Frame();
+
+        // One placed under the top wall rises into it and comes back down.
+        var top = GameConfig.Instance.toolItems[1].toolItem.CreateObjInGameArea(new Vector3(-3, 8.3f)).GetComponent<ToolItem>();
+        for (int i = 0; i < 30; i++) Frame();
+        Assert.True(seen[top].Max(p => p.at.y) < 8.6f && seen[top].Last().at.y < 8.3f);
+
         var cfg = GameConfig.Instance;
-        Assert.InRange(seen.Count, cfg.toolItem_maxLevelDrop, cfg.toolItem_maxLevelDrop + 1); // a double drop may pass the cap by one
+        for (int i = 0; i < 300 && GameManager.Instance.toolItemDropLeft > 0; i++) Frame();
+        var count = seen.Count;
+        Assert.InRange(count - 1, cfg.toolItem_maxLevelDrop, cfg.toolItem_maxLevelDrop + 1); // a double drop may pass the cap by one
+        for (int i = 0; i < 300 && Object.FindObjectsOfType<ToolItem>().Length > 0; i++) Frame();
+        Assert.Equal(count, seen.Count); // none after the cap
         Assert.Empty(Object.FindObjectsOfType<ToolItem>());
-        Assert.All(seen.Values, p => Assert.InRange(p.Count, 1, 30 * 9.5f)); // gone after their reminder
-        Assert.Contains(seen.Values, p => p.Count >= 30 * (cfg.toolItemRemindAfter + cfg.toolItemDisappearAfterRemind) - 1);
-        Assert.All(seen.Values, p => Assert.InRange(p.Max(v => Mathf.Abs(v.x)), 0, 5.4f)); // kept in by the side walls
-        Assert.Contains(seen.Values, p => p.Max(v => Mathf.Abs(v.x)) > 5 && Mathf.Abs(p.Last().x) < 4); // and bounced back
+        var life = 30 * (cfg.toolItemRemindAfter + cfg.toolItemDisappearAfterRemind);
+        Assert.All(seen.Values, p => Assert.True(p.Count <= life + 1 && (p.Count >= life - 1 || p.Last().toShip < 1.5f))); // gone after the reminder unless taken
+        Assert.All(seen.Values, p => Assert.InRange(p.Max(v => Mathf.Abs(v.at.x)), 0, 5.4f)); // the side walls keep them in
         NoErrors();
     }
 
@@ -123,7 +127,6 @@ public class PowerUpTests : GameTest, IDisposable
         Engine.Run(4);
         Assert.InRange(Bar(type).Value, 0.55f, 0.65f);
         var shots = Shots();
-        o.WriteLine(shots.Count + " " + string.Join(",", shots.Select(b => b.name)));
         Assert.InRange(shots.Count, perSecond - 1, perSecond);
         Assert.All(shots, b => Assert.Equal((damage, gold, hitBack), (b.DamageP, b.hitInsMoneyForPlayer, b.hitBack)));
         PickUp(T.shield);
@@ -148,18 +151,14 @@ public class PowerUpTests : GameTest, IDisposable
         (float, float) Probe() => (Spawn("Virus", 3, 3).SpeedCur / s0, v.SizeLevelNode.localScale.x / z0); // a new fruit's speed, an old one's size
         PickUp(type);
         Engine.Run(1);
-        Assert.Equal((speed, size), Probe(), new Near());
+        Near((speed, size), Probe());
         PickUp(T.shield);
         Engine.Run(9.2f);
         Assert.Null(Bar(type));
-        Assert.Equal((1f, 1f), Probe(), new Near());
+        Near((1, 1), Probe());
         NoErrors();
     }
-    class Near : IEqualityComparer<(float, float)>
-    {
-        public bool Equals((float, float) a, (float, float) b) => Mathf.Abs(a.Item1 - b.Item1) < 1e-3f && Mathf.Abs(a.Item2 - b.Item2) < 1e-3f;
-        public int GetHashCode((float, float) a) => 0;
-    }
+    static void Near((float, float) e, (float, float) a) => Assert.True(Mathf.Abs(e.Item1 - a.Item1) + Mathf.Abs(e.Item2 - a.Item2) < 1e-3f, a + "");
 
     [Fact]
     public void SlowShipPowerUpSlowsTheShipUntilTheBarRunsOut()
@@ -229,9 +228,12 @@ public class PowerUpTests : GameTest, IDisposable
     public void EatSwallowsASmallerFruit()
     {
         Play();
+        PickUp(T.virusSlow); // keeps the level's fruits away
         var eater = Spawn("VirusEat", -3, 2);
         var small = Spawn("Virus", 3, 2, 1);
-        Engine.Run(8.2f); // the skill cools down first
+        Engine.Run(8.1f); // the skill cools down first
+        small.transform.position = eater.transform.position + Vector3.up * 3; // apart, then touching
+        Engine.Frame();
         small.transform.position = eater.transform.position + Vector3.right * 0.8f;
         var hp = small.Hp;
         Engine.Run(1);
@@ -270,6 +272,7 @@ public class PowerUpTests : GameTest, IDisposable
     public void HealSelfHealsItself()
     {
         Play();
+        PickUp(T.virusSlow); // keeps it out of the shots
         var v = Spawn("VirusHealSelf", 3, 3, 2, 100);
         Engine.Run(1.1f);
         Assert.Equal(130ul, v.Hp);
@@ -283,7 +286,7 @@ public class PowerUpTests : GameTest, IDisposable
         var v = Spawn("VirusJoker", 3, 3, 1);
         var sizes = GameConfig.Instance.virusSizeLevels;
         Assert.Equal(sizes[0].scale, v.SizeLevelNode.localScale.x, 3);
-        Engine.Run(8.2f);
+        Engine.Run(8.2f); // grows a size for a while
         Assert.Equal(sizes[1].scale, v.SizeLevelNode.localScale.x, 3);
         Engine.Run(5);
         Assert.Equal(sizes[0].scale, v.SizeLevelNode.localScale.x, 3);

@@ -189,6 +189,7 @@ public class GameManager : GameD.GameManagerBase<GameManager>
         moneyTotalCurLevel = (ulong)paraDrop * paraValue;
 
         moneyCurCurLevel = 0;
+        LevelMoneyAddWithEffect(0);
     }
     internal ulong moneyTotalCurLevel;
 
