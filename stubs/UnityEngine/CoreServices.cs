@@ -40,7 +40,7 @@ namespace UnityEngine
         internal static void Log(object message, string trace, LogType type)
         {
             var text = message?.ToString() ?? "Null";
-            Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
+            Console.WriteLine(type == LogType.Log ? text : type + ": " + text + (type == LogType.Exception ? "\n" + trace : ""));
             logMessageReceived?.Invoke(text, trace, type);
         }
     }
