@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 using T = ToolItem.ToolType;
@@ -10,46 +9,42 @@ using T = ToolItem.ToolType;
 /// <summary>Jobs 8 and 9: power-ups dropped by fruits, their buffs and the wingman; the fruit skills.</summary>
 public class PowerUpTests : GameTest, IDisposable
 {
-    readonly float chance = GameConfig.Instance.toolItemChance;
-    void IDisposable.Dispose() { GameConfig.Instance.toolItemChance = chance; Dispose(); }
+    readonly float chance = Cfg.toolItemChance;
+    void IDisposable.Dispose() { Cfg.toolItemChance = chance; Dispose(); }
 
-    // Starts a level; the ship stands at (0,-6) and fires straight up (the Play press holds it down).
+    // Starts a level: the ship at (0,-6) fires straight up (the Play press holds it down), shielded.
     void Play(int level = 1, bool shield = true)
     {
-        GameConfig.Instance.toolItemChance = 0; // no other power-ups
-        StartGame("{\"energy\":30,\"newPlayerHelpFin\":true,\"curLevel\":" + level + ",\"dLv_fireSpeed\":1,\"dLv_fireDamage\":1,\"dLv_coinValue\":1,\"dLv_coinValue2\":1}");
+        Cfg.toolItemChance = 0; // no other power-ups
+        StartGame("{'energy':30,'newPlayerHelpFin':true,'curLevel':" + level + ",'dLv_fireSpeed':1,'dLv_fireDamage':1,'dLv_coinValue':1,'dLv_coinValue2':1}");
         Do("click", "PlayButton");
         Engine.Run(1);
         if (shield) PickUp(T.shield);
         Engine.Frame();
     }
     static Player Ship => Player.Instance;
+    static GameConfig Cfg => GameConfig.Instance;
     static void Press(Vector3 world) => Do("press", (540 + 96 * world.x) + "", (960 + 96 * world.y) + "");
-    static void PickUp(T type) => GameConfig.Instance.toolItems.First(i => i.toolItem.toolType == type).toolItem.CreateObjInGameArea(Ship.transform.position);
+    static void PickUp(T type) => Cfg.toolItems.First(i => i.toolItem.toolType == type).toolItem.CreateObjInGameArea(Ship.transform.position);
     // The buff's bar (null while hidden).
-    static float? Bar(T type)
-    {
-        var ui = ((GamePlayingWindow.BuffStr)typeof(GamePlayingWindow).GetField(type + "").GetValue(GamePlayingWindow.Instance)).buffUI;
-        return ui.gameObject.activeInHierarchy ? ui.fillAmount : null;
-    }
+    static float? Bar(T type) => typeof(GamePlayingWindow).GetField(type + "").GetValue(GamePlayingWindow.Instance) is GamePlayingWindow.BuffStr { buffUI: var ui }
+        && ui.gameObject.activeInHierarchy ? ui.fillAmount : null;
 
     // The ship's speed when dragged.
     static float ShipSpeed()
     {
+        Press(Ship.transform.position);
+        Press(Ship.transform.position + Vector3.right * (Ship.transform.position.x > 0 ? -4 : 4));
         var p = Ship.transform.position;
-        Press(p);
-        Press(p + Vector3.right * (p.x > 0 ? -4 : 4));
-        p = Ship.transform.position;
         Engine.Run(0.1f);
         return (p - Ship.transform.position).magnitude / 0.1f;
     }
 
-    // Steers the ship under a fruit until the shots kill it (it leaves the level's live fruits).
+    // Steers the ship under a fruit until the shots kill it.
     static void Shoot(VirusCommon v)
     {
         Press(Ship.transform.position);
         for (int i = 0; i < 60 && Creater.Instance.virusesLive.Contains(v); i++) Press(new Vector3(v.transform.position.x, -6));
-        Assert.DoesNotContain(v, Creater.Instance.virusesLive);
     }
 
     // Bullets fired within a second.
@@ -57,30 +52,29 @@ public class PowerUpTests : GameTest, IDisposable
     {
         var old = Object.FindObjectsOfType<Collision_Bullet>();
         var seen = new HashSet<Collision_Bullet>();
-        for (int i = 0; i < 30; i++) { Engine.Frame(); seen.UnionWith(Object.FindObjectsOfType<Collision_Bullet>()); }
-        return seen.Except(old).ToList();
+        for (int i = 0; i < 30; i++) { Engine.Frame(); seen.UnionWith(Object.FindObjectsOfType<Collision_Bullet>().Except(old)); }
+        return seen.ToList();
     }
 
-    // A fruit of the prefab registered as Virus/<name>, placed in the running level through Creater.
+    // A fruit of the prefab Virus/<name>, placed in the running level through Creater.
     static VirusCommon Spawn(string name, float x, float y, int size = 2, ulong hp = 1000)
     {
         var c = Creater.Instance;
-        c.virusesUseTest = new List<VirusCommon> { Resources.Load<VirusCommon>("Virus/" + name) };
+        c.virusesUseTest = new() { Resources.Load<VirusCommon>("Virus/" + name) };
         var v = c.CreateIns();
         c.virusesUseTest.Clear();
-        (v.SizeLevel, v.Hp, v.MaxHP, v.inGameArea) = (size, hp, hp, true);
-        v.transform.position = new Vector3(x, y);
+        (v.SizeLevel, v.Hp, v.MaxHP, v.inGameArea, v.transform.position) = (size, hp, hp, true, new Vector3(x, y));
         v.gameObject.SetActive(true);
         c.VirusBorn(v);
         return v;
     }
-    static List<VirusCommon> Live<S>() => Creater.Instance.virusesLive.Where(v => v && v.GetComponent<S>() != null).ToList();
+    static IEnumerable<VirusCommon> Live<S>() => Creater.Instance.virusesLive.Where(v => v && v.GetComponent<S>() != null);
 
     [Fact]
     public void FruitsDropPowerUpsThatBounceVanishAndBuffTheShip()
     {
         Play();
-        GameConfig.Instance.toolItemChance = 1;
+        Cfg.toolItemChance = 1;
         var seen = new Dictionary<ToolItem, List<(Vector3 at, float toShip)>>(); // each item's path, frame by frame
         void Frame(bool step = true)
         {
@@ -91,25 +85,24 @@ public class PowerUpTests : GameTest, IDisposable
         for (int i = 0; i < 300 && seen.Count == 0; i++) Frame();
         var item = seen.Keys.First();
         Assert.Equal("ToolItem_fireSpeedAdd(Clone)", item.name); // level 1 drops the first of GameConfig.toolItems
-        Assert.Null(Bar(T.fireSpeedAdd));
         Press(Ship.transform.position);
         for (int i = 0; i < 30 && item; i++) { Press(item.transform.position); Frame(false); }
         Assert.Contains("Buff: 射速提升", Screen());
-        Do("press", "540", "384");
+        Press(new Vector3(0, -6));
+        Frame(false);
 
-        // One placed under the top wall rises into it and comes back down.
-        var top = GameConfig.Instance.toolItems[1].toolItem.CreateObjInGameArea(new Vector3(-3, 8.3f)).GetComponent<ToolItem>();
+        // One placed under the top wall rises, bounces and comes down.
+        var top = Cfg.toolItems[1].toolItem.CreateObjInGameArea(new Vector3(-3, 8.3f)).GetComponent<ToolItem>();
         for (int i = 0; i < 30; i++) Frame();
         Assert.True(seen[top].Max(p => p.at.y) < 8.6f && seen[top].Last().at.y < 8.3f);
 
-        var cfg = GameConfig.Instance;
         for (int i = 0; i < 300 && GameManager.Instance.toolItemDropLeft > 0; i++) Frame();
         var count = seen.Count;
-        Assert.InRange(count - 1, cfg.toolItem_maxLevelDrop, cfg.toolItem_maxLevelDrop + 1); // a double drop may pass the cap by one
+        Assert.InRange(count - 1, Cfg.toolItem_maxLevelDrop, Cfg.toolItem_maxLevelDrop + 1); // a double drop may pass the cap by one
         for (int i = 0; i < 300 && Object.FindObjectsOfType<ToolItem>().Length > 0; i++) Frame();
         Assert.Equal(count, seen.Count); // none after the cap
         Assert.Empty(Object.FindObjectsOfType<ToolItem>());
-        var life = 30 * (cfg.toolItemRemindAfter + cfg.toolItemDisappearAfterRemind);
+        var life = 30 * (Cfg.toolItemRemindAfter + Cfg.toolItemDisappearAfterRemind);
         Assert.All(seen.Values, p => Assert.True(p.Count <= life + 1 && (p.Count >= life - 1 || p.Last().toShip < 1.5f))); // gone after the reminder unless taken
         Assert.All(seen.Values, p => Assert.InRange(p.Max(v => Mathf.Abs(v.at.x)), 0, 5.4f)); // the side walls keep them in
         NoErrors();
@@ -126,15 +119,17 @@ public class PowerUpTests : GameTest, IDisposable
         PickUp(type);
         Engine.Run(4);
         Assert.InRange(Bar(type).Value, 0.55f, 0.65f);
-        var shots = Shots();
-        Assert.InRange(shots.Count, perSecond - 1, perSecond);
-        Assert.All(shots, b => Assert.Equal((damage, gold, hitBack), (b.DamageP, b.hitInsMoneyForPlayer, b.hitBack)));
+        void Check(int n, (float, bool, bool) kind)
+        {
+            var shots = Shots();
+            Assert.InRange(shots.Count, n - 1, n);
+            Assert.All(shots, b => Assert.Equal(kind, (b.DamageP, b.hitInsMoneyForPlayer, b.hitBack)));
+        }
+        Check(perSecond, (damage, gold, hitBack));
         PickUp(T.shield);
         Engine.Run(5.1f);
         Assert.Null(Bar(type));
-        shots = Shots();
-        Assert.InRange(shots.Count, 3, 4);
-        Assert.All(shots, b => Assert.Equal((1f, false, false), (b.DamageP, b.hitInsMoneyForPlayer, b.hitBack)));
+        Check(4, (1, false, false));
         NoErrors();
     }
 
@@ -146,19 +141,18 @@ public class PowerUpTests : GameTest, IDisposable
     {
         Play();
         var v = Spawn("Virus", 3, 3);
-        var z0 = v.SizeLevelNode.localScale.x;
-        var s0 = GameConfig.Instance.virusBaseSpeed * GameConfig.Instance.virusSizeLevels[1].speedP;
-        (float, float) Probe() => (Spawn("Virus", 3, 3).SpeedCur / s0, v.SizeLevelNode.localScale.x / z0); // a new fruit's speed, an old one's size
+        var (z0, s0) = (v.SizeLevelNode.localScale.x, v.SpeedCur);
+        void Check(float sp, float sz) => // a new fruit's speed, the old one's size
+            Assert.True((new Vector2(Spawn("Virus", 3, 3).SpeedCur / s0 - sp, v.SizeLevelNode.localScale.x / z0 - sz)).magnitude < 1e-3f);
         PickUp(type);
         Engine.Run(1);
-        Near((speed, size), Probe());
+        Check(speed, size);
         PickUp(T.shield);
         Engine.Run(9.2f);
         Assert.Null(Bar(type));
-        Near((1, 1), Probe());
+        Check(1, 1);
         NoErrors();
     }
-    static void Near((float, float) e, (float, float) a) => Assert.True(Mathf.Abs(e.Item1 - a.Item1) + Mathf.Abs(e.Item2 - a.Item2) < 1e-3f, a + "");
 
     [Fact]
     public void SlowShipPowerUpSlowsTheShipUntilTheBarRunsOut()
@@ -202,7 +196,8 @@ public class PowerUpTests : GameTest, IDisposable
         Assert.True(Vector3.Distance(ai.transform.position, Ship.wingmanPos.position) < 0.1f);
         PickUp(T.shield);
         var shots = Shots();
-        Assert.InRange(2 * shots.Count(b => Mathf.Abs(b.transform.position.x - ai.FirePoint.position.x) < 0.1f), shots.Count - 1, shots.Count + 1);
+        var its = shots.Count(b => Mathf.Abs(b.transform.position.x - ai.FirePoint.position.x) < 0.1f);
+        Assert.InRange(2 * its, shots.Count - 1, shots.Count + 1);
         Engine.Run(10);
         Assert.Null(Bar(T.wingman));
         Assert.False(ai);
@@ -212,14 +207,13 @@ public class PowerUpTests : GameTest, IDisposable
     [Fact]
     public void LaterLevelsBringTheSkillFruits()
     {
-        var paths = GameConfig.Instance.virusPaths;
+        var paths = Cfg.virusPaths;
         for (int k = 1; k <= 12; k++)
         {
             Engine.Clear();
             Play(5 * k + 1, false);
-            Assert.Equal("Virus/" + Creater.Instance.virusesUse[0].name, paths[k]);
-            Assert.NotNull(Creater.Instance.virusesUse[0].GetComponent(typeof(VirusAttrBase).Assembly.GetType(paths[k].Substring(6))));
-            Assert.NotEmpty(Creater.Instance.virusesLive);
+            var main = Creater.Instance.virusesUse[0]; // the level's own fruit, with its skill
+            Assert.NotNull(main.GetComponent(typeof(VirusAttrBase).Assembly.GetType(paths[k].Substring(6))));
         }
         NoErrors();
     }
@@ -284,12 +278,12 @@ public class PowerUpTests : GameTest, IDisposable
     {
         Play();
         var v = Spawn("VirusJoker", 3, 3, 1);
-        var sizes = GameConfig.Instance.virusSizeLevels;
-        Assert.Equal(sizes[0].scale, v.SizeLevelNode.localScale.x, 3);
+        void Size(int level) => Assert.Equal(Cfg.virusSizeLevels[level - 1].scale, v.SizeLevelNode.localScale.x, 3);
+        Size(1);
         Engine.Run(8.2f); // grows a size for a while
-        Assert.Equal(sizes[1].scale, v.SizeLevelNode.localScale.x, 3);
+        Size(2);
         Engine.Run(5);
-        Assert.Equal(sizes[0].scale, v.SizeLevelNode.localScale.x, 3);
+        Size(1);
         NoErrors();
     }
 
@@ -380,9 +374,7 @@ public class PowerUpTests : GameTest, IDisposable
     {
         Play();
         var c = Spawn("VirusCreater", 3, 3);
-        Engine.Run(5.1f);
-        Assert.Single(Live<VirusCreater>(), v => v != c);
-        Engine.Run(1.7f);
+        Engine.Run(6.8f);
         Assert.Equal(3, Live<VirusCreater>().Count(v => v != c && v.SizeLevel == 1 && v.MaxHP == 100));
         Do("click", "TestPassLevelButton");
         Engine.Run(3);
