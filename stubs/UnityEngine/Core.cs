@@ -309,6 +309,7 @@ namespace UnityEngine
         public const float Step = 1f / 30;
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        static readonly List<MonoBehaviour> pending = new List<MonoBehaviour>(); // enabled, waiting for their Start
         internal static readonly List<Coroutine> routines = new List<Coroutine>();
         internal static readonly List<(MonoBehaviour owner, string method, float time)> invokes = new List<(MonoBehaviour, string, float)>();
         static readonly List<(Object obj, float time)> destroys = new List<(Object, float)>();
@@ -354,7 +355,7 @@ namespace UnityEngine
         public static void Clear()
         {
             foreach (var g in objects) { g.destroyed = true; foreach (var c in g.comps) c.destroyed = true; }
-            objects.Clear(); behaviours.Clear(); routines.Clear(); invokes.Clear(); destroys.Clear(); prefabs.Clear();
+            objects.Clear(); behaviours.Clear(); pending.Clear(); routines.Clear(); invokes.Clear(); destroys.Clear(); prefabs.Clear();
             Time.Reset();
             Input.SetPointer(false, default);
             Input.EndFrame();
@@ -444,16 +445,22 @@ namespace UnityEngine
             }
             if (mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy) Enable(mb);
         }
-        internal static void Enable(MonoBehaviour mb) => Call(mb, "OnEnable");
+        internal static void Enable(MonoBehaviour mb)
+        {
+            if (!mb.started && !pending.Contains(mb)) pending.Add(mb);
+            Call(mb, "OnEnable");
+        }
 
         static void RunStarts()
         {
             for (int pass = 0; pass < 10; pass++)
             {
-                var todo = behaviours.Where(b => !b.started && b.awoken && !b.destroyed && b.isActiveAndEnabled).ToArray();
+                pending.RemoveAll(b => b.destroyed);
+                var todo = pending.Where(b => b.isActiveAndEnabled).ToArray();
                 if (todo.Length == 0) return;
                 foreach (var mb in todo)
                 {
+                    pending.Remove(mb);
                     mb.started = true;
                     if (Call(mb, "Start") is IEnumerator e && mb.gameObject.activeInHierarchy) StartRoutine(mb, e);
                 }
