@@ -36,7 +36,7 @@ public static partial class Scene
     }
 
     /// <summary>A new child holding one component.</summary>
-    public static T Add<T>(Transform parent, string name) where T : Component => Node(name, parent).AddComponent<T>();
+    public static T Add<T>(Transform parent, string name) where T : Component => (T)Add(parent, name, typeof(T));
 
     public static Text Label(Transform parent, string name, string text = "")
     {
@@ -83,9 +83,5 @@ public static partial class Scene
             }
     }
 
-    static Component Add(Transform parent, string name, Type t)
-    {
-        var g = Node(name, parent);
-        return g.AddComponent(t);
-    }
+    static Component Add(Transform parent, string name, Type t) => Node(name, parent).AddComponent(t);
 }

@@ -244,7 +244,7 @@ public static partial class Scene
             var kv = b.Split(':');
             var row = Hidden(Node(kv[0], buffs)).transform;
             Label(row, "Buff", kv[1]);
-            typeof(GamePlayingWindow).GetField(kv[0]).SetValue(p, new GamePlayingWindow.BuffStr { buffUI = Add<Image>(row, "Time"), buffDuring = 10 });
+            Set(p, kv[0], new GamePlayingWindow.BuffStr { buffUI = Add<Image>(row, "Time"), buffDuring = 10 });
         }
         p.newPlayerHelp = Hidden(Node("PlayHelp", t));
         Label(p.newPlayerHelp.transform, "PlayHelpInfo", "按住屏幕移动战机并射击, 松手时间会变慢");

@@ -60,7 +60,7 @@ public static partial class Scene
             var c = Bullet(b, 0.2f, 16, spark);
             (c.DamageP, c.hitInsMoneyForPlayer) = (i % 2 + 1, i % 4 >= 2);
             (c.hitBack, c.backMove, c.hitBackDis, c.hitBackDuring) = (i >= 4, i >= 4, 0.5f, 0.15f);
-            typeof(Player).GetField(name).SetValue(p, b);
+            Set(p, name, b);
         }
 
         // The spawner sits on the play field: LevelEnd keeps its first six children (the two points and four walls above)
