@@ -25,7 +25,7 @@ public static partial class Scene
     }
 
     // Sets a [SerializeField] private field, as the inspector does.
-    static void Set(object o, string field, object value) =>
+    internal static void Set(object o, string field, object value) =>
         o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
 
     static Toggle Tog(Transform parent, string name, string caption, ToggleGroup group = null)
@@ -96,6 +96,7 @@ public static partial class Scene
         BuildLogin();
         BuildPopups();
 
+        Add<Ads>(Root.transform, "Ads"); // the SDK's ad helper: quits on Escape
         var info = Node("ShowInfo", ui).AddComponent<ShowInfo>();
         info.text = Label(info.transform, "Toast");
 

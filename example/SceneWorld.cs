@@ -11,9 +11,15 @@ public static partial class Scene
 {
     internal static AIPlayer wingmanPrefab;
     internal static SecondWeaponBase[] secondWeaponPrefabs;
+    static AudioClip hitClip;
 
     static void BuildWorld()
     {
+        // The sounds that can play many times a second, each with its row of GameConfig.Voice_cdSet (the JSON can't hold the clips).
+        var cfg = SingletonConfigInResource<GameConfig>.Instance;
+        (hitClip, cfg.Voice_coinCollectClip, cfg.Voice_coinRewardClip) = (new AudioClip { name = "hitVirus" }, new AudioClip { name = "coinCollect" }, new AudioClip { name = "coinReward" });
+        (cfg.Voice_cdSet[0].clip, cfg.Voice_cdSet[1].clip, cfg.Voice_cdSet[2].clip) = (hitClip, cfg.Voice_coinCollectClip, cfg.Voice_coinRewardClip);
+
         var gm = Add<GameManager>(Root.transform, "GameManager");
         JsonUtility.FromJsonOverwrite("{'dLv_fireSpeed':1,'dLv_fireDamage':1,'dLv_coinValue':1,'dLv_coinValue2':1,'energy':30,'voiceOn':true,'shakeOn':true,'curLevel':1}", gm.saveData);
 
@@ -163,7 +169,7 @@ public static partial class Scene
         laser.firePoint = At(Node("FirePoint", laser.transform), 0, 0.8f);
         laser.bulletPrefab = Prefab("LaserBeam");
         var beam = Add<Collision_Bullet>(laser.bulletPrefab.transform, "Beam");
-        (beam.damageMode, beam.DestroyAfterDamageTimes, beam.hitEffect) = (CollisionBase.DmageMode.Fixed, -1, spark);
+        (beam.damageMode, beam.DestroyAfterDamageTimes, beam.hitEffect, beam.hitVirus) = (CollisionBase.DmageMode.Fixed, -1, spark, hitClip);
         var box = beam.gameObject.AddComponent<BoxCollider2D>();
         (box.size, box.offset) = (new Vector2(0.4f, 20), new Vector2(0, 10));
         beam.gameObject.AddComponent<Rigidbody2D>();
@@ -199,7 +205,7 @@ public static partial class Scene
     {
         if (g.GetComponent<MoveBase>() == null) g.AddComponent<Move_Simple>().speed = new Vector2(0, speed);
         var c = g.AddComponent<Collision_Bullet>();
-        (c.damageMode, c.DamageP, c.hitEffect) = (CollisionBase.DmageMode.PlyerDamageBase, 1, hitEffect);
+        (c.damageMode, c.DamageP, c.hitEffect, c.hitVirus) = (CollisionBase.DmageMode.PlyerDamageBase, 1, hitEffect, hitClip);
         Circle(g, r);
         return c;
     }

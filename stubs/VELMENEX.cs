@@ -108,17 +108,27 @@ namespace VELMENEX
         public static void Quit() => Debug.Log("[TJApp] Quit");
     }
 
-    // Online config: the code waits for it; a test delivers it with DeliverData().
+    // Online config: it arrives once, a second after the start; a callback registered after that runs at once.
     public static class TJCfg
     {
         static Action waiting;
-        static TJCfg() => Engine.Cleared += () => waiting = null;
+        static bool arrived;
+        static TJCfg()
+        {
+            Engine.Cleared += () => (waiting, arrived) = (null, false);
+            Engine.AfterUpdate += () => { if (!arrived && Time.unscaledTime >= 1) DeliverData(); };
+        }
 
-        public static void WaitForData(Action onData) => waiting += onData;
+        public static void WaitForData(Action onData)
+        {
+            if (arrived) onData();
+            else waiting += onData;
+        }
 
-        public static void DeliverData()
+        static void DeliverData()
         {
             Debug.Log("[TJCfg] data arrived");
+            arrived = true;
             var callbacks = waiting;
             waiting = null;
             callbacks?.Invoke();

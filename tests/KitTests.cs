@@ -189,13 +189,16 @@ public class KitTests : GameTest
     [Fact]
     public void ClicksShakesAndAdButtonsFollowTheSettings()
     {
-        StartGame(Save0 + "1}");
-        var cfg = SingletonConfigInResource<GameConfig>.Instance;
-        var (clip, old, t) = (Scene.Root.GetComponentInChildren<ClickVoice>().clip, cfg.Voice_cdSet, Time.time);
-        cfg.Voice_cdSet = old.Append(new GameConfig.VoiceCdStr { clip = clip }).ToArray(); // so its plays are noted
+        PlayerPrefs.SetInt("FirstStart", 1);
+        PlayerPrefs.SetString("SaveData", Save0 + "1}");
+        Scene.Build();
+        Engine.Run(0.5f);
+        GameManager.Instance.AdsButtonOn = false; // ad buttons follow it when the online config arrives, a second after the start
+        Assert.Contains("AdsCoinButton", Screen());
+        Engine.Run(1);
+        Assert.True(Screen().Contains("(PlayButton)") && !Screen().Contains("AdsCoinButton"));
         Do("click", "SettingButton");
-        cfg.Voice_cdSet = old;
-        Assert.Equal(t, GameManager.Instance.audioPlayCdDic[clip]);
+        Assert.Same(Scene.Root.GetComponentInChildren<ClickVoice>().clip, GameManager.Instance.audioSource.lastOneShot);
 
         var (cam, bac, home) = (CameraControl.Instance.transform, GameBac.Instance.transform, V(0, 0, -10));
         CameraControl.Instance.Shock();
@@ -208,11 +211,7 @@ public class KitTests : GameTest
         Save.ShakeOn = false;
         CameraControl.Instance.Shock();
         Engine.Frame();
-        Assert.True(cam.position.Equals(home));
-
-        GameManager.Instance.AdsButtonOn = false; // ad buttons follow it when online config arrives
-        VELMENEX.TJCfg.DeliverData();
-        Assert.True(Screen().Contains("(PlayButton)") && !Screen().Contains("AdsCoinButton") && errors.Count == 1);
+        Assert.True(cam.position.Equals(home) && errors.Count == 1);
     }
 
     class Once : VELMENEX.DevKit.KBI<Once> { public int inits; public override void OnInit() => inits++; }

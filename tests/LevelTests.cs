@@ -79,7 +79,10 @@ public class LevelTests : GameTest
         Do("release");
         PressAt(-1, -6);
 
-        Play(10);
+        // Each hit sound notes its time: within its 0.1 s cool-down a hit is not played again.
+        var (hit, played) = (GameConfig.Instance.Voice_cdSet[0].clip, new SortedSet<float>());
+        Play(10, () => GM.audioPlayCdDic.TryGetValue(hit, out var t) && !played.Add(t) && false);
+        Assert.True(played.Count > 10 && played.Zip(played.Skip(1)).All(p => p.Second - p.First > 0.099f));
         var mid = Screen();
         Assert.DoesNotContain("LevelCoins: 0\n", mid);
         Assert.DoesNotContain("剩余水果100%", mid);
@@ -161,6 +164,28 @@ public class LevelTests : GameTest
         Assert.Contains("提示: 体力不足", Screen());
         Assert.Contains("[GameMoney2WindowToEnergy]", Screen());
         Assert.DoesNotContain("[GamePlayingWindow]", Screen());
+        NoErrors();
+    }
+
+    [Fact]
+    public void FailedAdsNeitherReliveNorTripleTheCoins()
+    {
+        UnityEngine.Random.InitState(4);
+        StartGame("{\"energy\":15,\"newPlayerHelpFin\":true," + Lv1 + "}");
+        VELMENEX.TJAds.testFail = true;
+        PlayAndCrash();
+        Do("click", "ReliveAdButton");
+        Assert.Contains("提示: 广告播放失败", Screen());
+        Assert.Contains("[GameReliveWindow]", Screen());
+        Engine.Run(7);
+        Assert.Contains("挑战失败", Screen());
+
+        var money = Save.Money;
+        Do("click", "FinishClaim3XButton");
+        Assert.Contains("提示: 播放广告失败", Screen());
+        Engine.Run(3);
+        Assert.Equal(money, Save.Money);
+        Assert.Contains("[GameFinishWindow]", Screen());
         NoErrors();
     }
 

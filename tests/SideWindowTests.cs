@@ -50,8 +50,7 @@ public class SideWindowTests : GameTest
         foreach (var t in texts)
         {
             Has(help + "Info: " + t);
-            Do("click", help + "Button");
-            Engine.Run(0.1f);
+            Do("click", help + "Button"); // the next step takes the next click at once
         }
         Hasnt(help + "Info");
     }
@@ -132,6 +131,7 @@ public class SideWindowTests : GameTest
     [Fact]
     public void DayGiftShowsAfterRepeatedFailsFromLevel10AndPaysWhenPaid()
     {
+        PlayerPrefs.SetInt("markDay", today); // the rate window has shown today
         StartGame(Sd(",\"curLevel\":10"));
         for (var i = 0; i < 2; i++)
         {
@@ -166,7 +166,7 @@ public class SideWindowTests : GameTest
         Hasnt("[GameLoginWindow]");
         Has("[GameVIPGiftWindow]");
 
-        Clicks("LoginButton", "LoginClaimButton");
+        Clicks("VIPCloseButton", "LoginButton", "LoginClaimButton");
         Has("提示: 今日已领取");
         Assert.Equal((15000f, 15f), (Save.Money, Save.Money2));
         NoErrors();
@@ -254,27 +254,22 @@ public class SideWindowTests : GameTest
         var gm = GameManager.Instance;
         Assert.True(gm.audioSourceBgm.isPlaying);
         var click = UnityEngine.Object.FindObjectOfType<ClickVoice>().clip;
-        GameConfig.Instance.Voice_cdSet = new[] { new GameConfig.VoiceCdStr { clip = click, cdTime = 1 } };
 
         Do("click", "SettingButton");
         Has("[x] VoiceToggle", "[x] ShakeToggle");
         Clicks("VoiceToggle", "ShakeToggle");
         Assert.False(gm.audioSourceBgm.isPlaying);
         Assert.Contains("\"voiceOn\":false,\"shakeOn\":false", PlayerPrefs.GetString("SaveData"));
-        gm.audioPlayCdDic.Clear();
-        Do("click", "SettingButton");
-        Assert.Empty(gm.audioPlayCdDic); // clicks make no sound
+        gm.audioSource.lastOneShot = null;
+        Do("click", "SettingAgreementButton");
+        Assert.Null(gm.audioSource.lastOneShot); // clicks make no sound
         gm.NativeShock(0.1f);
         Assert.DoesNotContain("震动 0.1s", logs);
 
         Do("click", "VoiceToggle");
         Assert.True(gm.audioSourceBgm.isPlaying);
-        var first = gm.audioPlayCdDic[click];
-        Do("click", "ShakeToggle"); // within the cool-down: not played again
-        Assert.Equal(first, gm.audioPlayCdDic[click]);
-        Engine.Run(1);
-        Do("click", "SettingCloseButton");
-        Assert.True(gm.audioPlayCdDic[click] > first);
+        Assert.Same(click, gm.audioSource.lastOneShot);
+        Do("click", "ShakeToggle");
         gm.NativeShock(0.1f);
         Assert.Contains("震动 0.1s", logs);
         NoErrors();
@@ -314,10 +309,11 @@ public class SideWindowTests : GameTest
         Do("click", "PlayHelpButton");
         Hasnt("PlayHelpInfo");
         Finish();
+        Do("click", "LoginCloseButton"); // the first day's check-in opens over the menu
         Steps("NewPlayerHelp", "点击这里升级火力", "射速影响子弹数量", "火力影响射击伤害");
         Assert.Equal((2, 2), (Save.dLv_fireSpeed, Save.dLv_fireDamage));
 
-        Clicks("LoginCloseButton", "PlayButton");
+        Do("click", "PlayButton");
         Engine.Run(2.5f);
         Hasnt("PlayHelpInfo"); // the first time only
         Finish();
@@ -359,7 +355,7 @@ public class SideWindowTests : GameTest
         Assert.Equal("已领取", Row("每日在线5分钟").claim.GetComponentInChildren<Text>().text);
         Do("click", "VIPButton");
         Has("VIPLeft: VIP三日卡剩余天数:3");
-        Do("click", "SettingButton");
+        Clicks("VIPCloseButton", "SettingButton");
         Has("[ ] VoiceToggle");
         Assert.False(GameManager.Instance.audioSourceBgm.isPlaying);
         NoErrors();

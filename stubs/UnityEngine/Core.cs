@@ -480,7 +480,12 @@ namespace UnityEngine
             bool more;
             try { more = c.routine.MoveNext(); }
             catch (Exception e) { Debug.LogException(e); more = false; }
-            if (!more) { c.done = true; return; }
+            if (!more)
+            {
+                c.done = true; // as in Unity, what waits on it goes on in the same frame
+                foreach (var w in routines.Where(w => w.wait == c && !w.done && !w.owner.destroyed).ToArray()) Advance(w);
+                return;
+            }
             c.frame = Time.frameCount;
             c.wait = c.routine.Current;
             if (c.wait is WaitForSeconds ws) c.waitUntil = Time.time + ws.seconds;

@@ -35,7 +35,8 @@ namespace UnityEngine
         public bool isPlaying => playing;
         public void Play() => playing = true;
         public void Stop() => playing = false;
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1) { }
+        [NonSerialized] public AudioClip lastOneShot; // what it played last (nothing is heard)
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1) => lastOneShot = clip;
     }
 
     public class Renderer : Component
