@@ -1,5 +1,5 @@
 // Stand-in for the publisher's SDK (VELMENEX: TJGsa, TJAds, TJIap, TJApp, TJCfg, RateApp, ChannelPromo3, TJReYunAPI):
-// analytics and pages only log; rewarded ads succeed (a test may make them fail); purchases are refused unless a test grants one.
+// analytics and pages only log; the online config arrives a second after the start; rewarded ads succeed (a test may make them fail); purchases are refused unless a test grants one.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
