@@ -91,12 +91,21 @@ public static class Program
 
     static void Track()
     {
-        opened.RemoveAll(t => t == null || !Visible(t) || !t.gameObject.activeInHierarchy);
-        opened.AddRange(Panels().Except(opened));
+        var now = Panels().ToList();
+        opened.RemoveAll(t => !now.Contains(t));
+        opened.AddRange(now.Except(opened));
     }
 
-    static IEnumerable<Transform> Panels() => Object.FindObjectsOfType<MonoBehaviour>()
-        .Where(m => (m is FirstStart || IsWindow(m.GetType())) && Visible(m.transform)).Select(m => m.transform).Distinct();
+    // The scene's windows and consent screen, found once a scene (it makes no new ones), so a frame only checks which show.
+    static GameObject panelsRoot;
+    static Transform[] panels = new Transform[0];
+    static IEnumerable<Transform> Panels()
+    {
+        if (panelsRoot != Scene.Root)
+            (panelsRoot, panels) = (Scene.Root, Object.FindObjectsOfType<MonoBehaviour>(true)
+                .Where(m => m is FirstStart || IsWindow(m.GetType())).Select(m => m.transform).Distinct().ToArray());
+        return panels.Where(t => t != null && t.gameObject.activeInHierarchy && Visible(t));
+    }
 
     /// <summary>The open windows (and the consent screen) with every visible text and button, and the toast.</summary>
     public static string Show()
