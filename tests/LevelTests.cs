@@ -81,7 +81,11 @@ public class LevelTests : GameTest
 
         // Each hit sound notes its time: within its 0.1 s cool-down a hit is not played again.
         var (hit, played) = (GameConfig.Instance.Voice_cdSet[0].clip, new SortedSet<float>());
-        Play(10, () => GM.audioPlayCdDic.TryGetValue(hit, out var t) && !played.Add(t) && false);
+        Play(10, () =>
+        {
+            if (GM.audioPlayCdDic.TryGetValue(hit, out var t)) played.Add(t);
+            return false;
+        });
         Assert.True(played.Count > 10 && played.Zip(played.Skip(1)).All(p => p.Second - p.First > 0.099f));
         var mid = Screen();
         Assert.DoesNotContain("LevelCoins: 0\n", mid);
