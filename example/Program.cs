@@ -60,11 +60,11 @@ public static class Program
         }
     }
 
-    // The UDP listener's own tiny scene: its Receive blocks the frame until a datagram comes, so it can't share the game's.
+    // The UDP listener's own tiny scene, at the pace of the clock: it prints each datagram that has come by its frame.
     static void Listen()
     {
         new GameObject("Test", typeof(Test));
-        while (true) Engine.Frame();
+        while (true) Wait(1);
     }
 
     static string PathOf(Transform t) => t.parent == null ? "/" + t.name : PathOf(t.parent) + "/" + t.name;

@@ -400,7 +400,7 @@ public static partial class Scene
         g.ani2 = wheel.GetComponent<Animator>();
         g.ani2.clips.Add(new ClipPlayer.Clip { name = "Idle", loop = true });
         g.ani2.clips.Add(new ClipPlayer.Clip { name = "Process", length = 3, events = { (3f, "SendGiftOnAniEnd") } });
-        g.select = Enumerable.Range(1, 6).Select(i => Node("Gift" + i, wheel.transform, typeof(Text), typeof(GiftInfo)).GetComponent<GiftInfo>()).First();
+        g.select = Enumerable.Range(1, 6).Select(i => Node("Gift" + i, wheel.transform, typeof(Text), typeof(GiftInfo)).GetComponent<GiftInfo>()).ToArray()[0];
 
         Money2Window<GameMoney2WindowToMoney>("ToMoney", true, "钻石兑换金币");
         Money2Window<GameMoney2WindowToEnergy>("ToEnergy", false, "钻石兑换体力");

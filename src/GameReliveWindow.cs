@@ -59,6 +59,7 @@ public class GameReliveWindow : GameWindowBase<GameReliveWindow>
             }
             else
             {
+                skipAutoBuyRuby = false;
                 sd.Money2 -= 3;
                 sd.Save();
                 RelivePlayer();

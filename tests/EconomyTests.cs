@@ -64,6 +64,9 @@ public class EconomyTests : GameTest
         }
         Assert.Equal(1000000, Save.Money);
         Assert.Equal(max, Save.dLv_coinValue2);
+        Save.Money = 0; // the cap comes before the coins
+        Do("click", "FireSpeedButton");
+        Assert.Equal("等级达到上限", Toast);
 
         Assert.Equal("999", NumberT.NumberToSort(999ul));
         Assert.Equal("1.5K", NumberT.NumberToSort(1500ul));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -16,6 +17,7 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", dir);
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; // the times the tests write read as the game writes them
         Engine.Clear();
         Application.logMessageReceived += OnLog;
     }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -144,7 +143,7 @@ public class KitTests : GameTest
         var g = Chain("done", "_T_Event Animation Animator Camera ImageProcess Analysis");
         var (an, am, pc, ip) = (C<PeopleAnimation>(g), C<PeopleAnimator>(g), C<PeopleCamera>(g), C<PeopleImageProcess>(g));
         (an.animations, an.opers) = (new[] { Animated<Animation>("Ani", "Jump") }, new[] { new PeopleAnimation.OperStr { oper = PeopleAnimation.Oper.PlayByName, PlayByName = "Jump" } });
-        (am.animators, am.delays) = (new[] { Animated<Animator>("A1", "Run", "go"), Animated<Animator>("A2", "Run", "go") }, new[] { 0.2f, 0.2f });
+        (am.animators, am.delays) = (new[] { Animated<Animator>("A1", "Run", "go"), Animated<Animator>("A2", "Run", "go") }, new[] { 0.2f }); // the last delay serves the rest
         am.animatorParaTriggers = new[] { new PeopleAnimator.AnimatorParaTrigger { name = "go" } };
         var red = new Gradient { colorKeys = new[] { new GradientColorKey(Color.red, 0) } };
         (pc.target, pc.During, pc.controlColor, pc.processColor) = (New<Camera>(), 0.5f, true, red);
@@ -159,7 +158,11 @@ public class KitTests : GameTest
         }
         // animators 0.2 s apart, camera red 0.5 s, image red for two 0.5 s loops
         Assert.Equal(new[] { "Ani01", "AniA101", "AniA1A211", "AniA1A200", "AniA1A200", "AniA1A201!" }, seen);
-        Assert.Equal(Color.red, ip.targetsEx[0].color);
+        Assert.Equal(Color.white, ip.targetsEx[0].color);
+        (Time.timeScale, pc.realTime, ip.realTime, ip.loop) = (0, true, true, false); // real time runs on while the game stands still
+        pc.Enter();
+        Engine.Run(1.1f);
+        Assert.Equal(2, Count("[TJGsa] Event done"));
         an.animations[0].GetComponent<AniEvent>().Enter("nope");
         Assert.Equal("事件名nope不存在于Ani的配置", Assert.Single(errors).Split('\n')[0]);
     }
@@ -258,18 +261,10 @@ public class KitTests : GameTest
     {
         var g = new GameObject("Listener", typeof(Test));
         var to = new IPEndPoint(IPAddress.Loopback, 11000);
-        var sender = Task.Run(() => // one datagram once the listener is bound
-        {
-            for (int i = 0; i < 250 && !IPGlobalProperties.GetIPGlobalProperties().GetActiveUdpListeners().Any(e => e.Port == 11000); i++) Task.Delay(20).Wait();
-            using var u = new UdpClient();
-            u.Send("hi"u8.ToArray(), 2, to);
-        });
-        Engine.Frame(); // Start binds port 11000 and waits
-        UnityEngine.Object.DestroyImmediate(g); // stopped before it waits again
-        sender.Wait();
-        Engine.Frame();
-        GC.Collect(); // the socket goes with its coroutine
-        GC.WaitForPendingFinalizers();
+        Assert.True(Task.Run(Engine.Frame).Wait(3000)); // Start binds port 11000; with nothing come, the frame goes on
+        using (var u = new UdpClient()) u.Send("hi"u8.ToArray(), 2, to);
+        for (int i = 0; i < 100 && !logs.Contains(" hi"); i++) { Engine.Frame(); Task.Delay(10).Wait(); }
+        UnityEngine.Object.DestroyImmediate(g);
         new UdpClient(to).Dispose(); // the port is free again
         Assert.True(logs.Any(l => l.StartsWith("Received broadcast from 127.0.0.1:")) && logs.Contains(" hi"));
         NoErrors();

@@ -57,8 +57,11 @@ public class LevelTests : GameTest
     {
         UnityEngine.Random.InitState(1);
         StartGame();
+        var energyChange = 0f;
+        Save.EnergyChange += (change, effect, para) => energyChange = change;
         ClickPlay();
         Assert.Equal(25, Save.Energy);
+        Assert.Equal(-5, energyChange);
         Assert.Contains("PlayHelpInfo", Screen());
         Do("click", "PlayHelpButton");
 
@@ -132,6 +135,7 @@ public class LevelTests : GameTest
         Do("click", "ReliveAdButton");
         Assert.DoesNotContain("[GameReliveWindow]", Screen());
         Assert.Equal(Player.ActiveState.Game, Ship.activeState);
+        Assert.True(Ship.transform.Find("Head").GetComponent<SpriteRenderer>().enabled); // the blink ends on
         Assert.True(Ship.shield.gameObject.activeSelf);
         Ram(3);
         Assert.Equal(Player.ActiveState.Game, Ship.activeState);
@@ -255,9 +259,14 @@ public class LevelTests : GameTest
         coins = GM.moneyCurCurLevel;
         money = Save.Money;
         Assert.DoesNotContain("FinishClaim3XButton", Screen());
+        VELMENEX.TJAds.testFail = true; // a failed ad keeps the spin for the next try
+        Do("click", "FinishLuckyButton");
+        Assert.Contains("提示: 播放广告失败", Screen());
+        VELMENEX.TJAds.testFail = false;
         Do("click", "FinishLuckyButton");
         var wheel = Screen();
         Assert.Contains("[GameRandomGiftWindow]", wheel);
+        Assert.Contains("Gift6: X", wheel);
         var gift = ulong.Parse(System.Text.RegularExpressions.Regex.Match(wheel, @"Gift1: X(\d+)").Groups[1].Value);
         Engine.Run(3.1f);
         Assert.Equal(money + coins * gift, Save.Money);

@@ -190,6 +190,8 @@ public class PowerUpTests : GameTest, IDisposable
     public void WingmanFliesInFiresBesideTheShipAndLeaves()
     {
         Play();
+        var prefab = GamePlayingWindow.Instance.aiPrefab;
+        prefab.outGameDuring = 0.5f; // it leaves faster than it came
         PickUp(T.wingman);
         Engine.Run(1.5f);
         var ai = GamePlayingWindow.Instance.aiIns;
@@ -198,9 +200,11 @@ public class PowerUpTests : GameTest, IDisposable
         var shots = Shots();
         var its = shots.Count(b => Mathf.Abs(b.transform.position.x - ai.FirePoint.position.x) < 0.1f);
         Assert.InRange(2 * its, shots.Count - 1, shots.Count + 1);
-        Engine.Run(10);
+        var last = Vector3.zero;
+        for (int i = 0; i < 400 && ai; i++, Engine.Frame()) last = ai.transform.position;
         Assert.Null(Bar(T.wingman));
         Assert.False(ai);
+        Assert.True(Vector3.Distance(last, prefab.transform.position) < 1); // a frame from where it came from, then gone
         NoErrors();
     }
 
@@ -354,6 +358,19 @@ public class PowerUpTests : GameTest, IDisposable
         Engine.Run(0.3f);
         Assert.False(b);
         Assert.Equal(Player.ActiveState.LoseControl, Ship.activeState);
+        NoErrors();
+    }
+
+    [Fact]
+    public void FireBallThatHitsExplodesOnce()
+    {
+        Play();
+        var v = Spawn("Virus", 4, 2);
+        var weapon = (SecondWeaponFireBall)GameMenuWindow.Instance.gameMenuSecondWeaponItems.First(i => i.weaponName == "FireBall").secondWeaponPrefab;
+        GameAreaEx.CreateObjInGameArea(weapon.bulletPrefab, v.transform.position + Vector3.down);
+        var booms = new HashSet<Collision_Area>();
+        for (int i = 0; i < 20; i++, Engine.Frame()) booms.UnionWith(Object.FindObjectsOfType<Collision_Area>());
+        Assert.Single(booms);
         NoErrors();
     }
 

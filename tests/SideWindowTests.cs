@@ -347,6 +347,7 @@ public class SideWindowTests : GameTest
         Engine.Clear(); // quit, and come back ten minutes later
         PlayerPrefs.SetString("SaveData", System.Text.RegularExpressions.Regex.Replace(PlayerPrefs.GetString("SaveData"),
             "\"lastOnlineTime\":\"[^\"]*\"", "\"lastOnlineTime\":\"" + DateTime.Now.AddMinutes(-10) + "\""));
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("th-TH"); // the phone's language changed meanwhile
         Scene.Build();
         Engine.Run(1.5f);
         Assert.Equal((money, money2, 15, 7), (Save.Money, Save.Money2, (int)Save.Energy, Save.curLevel));

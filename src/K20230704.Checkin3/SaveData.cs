@@ -125,7 +125,6 @@ namespace GameD
             get => energy; set
             {
                 //上限
-                ulong oldValue = (ulong)(value - energy);
                 if (value > energy)
                 {
                     if (energy > SingletonConfigInResource<GameConfig>.Instance.MaxEnergy)
@@ -133,6 +132,7 @@ namespace GameD
                     else if (value > SingletonConfigInResource<GameConfig>.Instance.MaxEnergy)
                         value = SingletonConfigInResource<GameConfig>.Instance.MaxEnergy;
                 }
+                float oldValue = value - energy;
                 energy = value;
                 EnergyChange?.Invoke(oldValue, MoneyEffect.NoCommonEffect, new());
             }
@@ -162,7 +162,7 @@ namespace GameD
 
         public void Save()
         {
-            lastOnlineTime = System.DateTime.Now.ToString();
+            lastOnlineTime = System.DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture);
             PlayerPrefs.SetString("SaveData", JsonUtility.ToJson(this));
             PlayerPrefs.Save();
         }

@@ -182,7 +182,7 @@ public class GameMissionWindow : GameWindowBase<GameMissionWindow>
 
     MissionItem jt(MissionStr config, bool dayElseAll)
     {
-        var item = Instantiate(dayItem, dayElseAll ? dayItem.transform.parent : allItem.transform.parent);
+        var item = Instantiate(dayElseAll ? dayItem : allItem, dayElseAll ? dayItem.transform.parent : allItem.transform.parent);
         item.config = config;
         item.gameObject.SetActive(true);
         return item;

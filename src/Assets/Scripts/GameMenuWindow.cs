@@ -6,6 +6,7 @@ using UnityEngine.Events;
 using System.Collections.Generic;
 using System.Collections;
 using System;
+using System.Globalization;
 
 public class GameMenuWindow : GameWindowBase<GameMenuWindow>
 {
@@ -93,15 +94,15 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var sd = GameManager.Instance.saveData;
         var lv = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_fireSpeed - 1];
+        if (sd.dLv_fireSpeed >= SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax)
+        {
+            ShowInfo.Instance.Show("等级达到上限");
+            return;
+        }
         if (sd.Money < (float)lv.fireSpeedNextCost)
         {
             ShowInfo.Instance.Show("金币不足");
             OpenMoney2ToMoneyWindow();
-            return;
-        }
-        if (sd.dLv_fireSpeed >= SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax)
-        {
-            ShowInfo.Instance.Show("等级达到上限");
             return;
         }
         sd.Money -= (float)lv.fireSpeedNextCost;
@@ -120,7 +121,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         fireSpeedInfoDev.text = NumberT.NumberToSort(lv.fireSpeedNextCost);
         fireSpeedLv.text = "射速(Lv" + sd.dLv_fireSpeed + ")";
         fireSpeedValue.text = lv.fireSpeed.ToString();
-        var state = sd.Money >= (float)lv.fireSpeedNextCost;
+        var state = sd.Money >= (float)lv.fireSpeedNextCost && sd.dLv_fireSpeed < SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax;
         SetButtonState(fireSpeedButton, state);
         SSSS(state, lableLvUpState_1, fireSpeedButton, LvUpEnable_1);
     }
@@ -145,15 +146,15 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var sd = GameManager.Instance.saveData;
         var lv = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_fireDamage - 1];
+        if (sd.dLv_fireDamage >= SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax)
+        {
+            ShowInfo.Instance.Show("等级达到上限");
+            return;
+        }
         if (sd.Money < (float)lv.fireDamageNextCost)
         {
             ShowInfo.Instance.Show("金币不足");
             OpenMoney2ToMoneyWindow();
-            return;
-        }
-        if (sd.dLv_fireDamage >= SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax)
-        {
-            ShowInfo.Instance.Show("等级达到上限");
             return;
         }
         sd.Money -= (float)lv.fireDamageNextCost;
@@ -172,7 +173,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         fireDamageInfoDev.text = NumberT.NumberToSort(lv.fireDamageNextCost);
         fireDamageLv.text = "伤害(Lv" + sd.dLv_fireDamage + ")";
         fireDamageValue.text = NumberT.NumberToSort(lv.fireDamage);
-        var state = sd.Money >= (float)lv.fireDamageNextCost;
+        var state = sd.Money >= (float)lv.fireDamageNextCost && sd.dLv_fireDamage < SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax;
         SetButtonState(fireDamageButton, state);
         SSSS(state, lableLvUpState_1, fireDamageButton, LvUpEnable_1);
     }
@@ -199,15 +200,15 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var sd = GameManager.Instance.saveData;
         var lv = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_coinValue - 1];
+        if (sd.dLv_coinValue >= SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax)
+        {
+            ShowInfo.Instance.Show("等级达到上限");
+            return;
+        }
         if (sd.Money < (float)lv.coinValueNextCost)
         {
             OpenMoney2ToMoneyWindow();
             ShowInfo.Instance.Show("金币不足");
-            return;
-        }
-        if (sd.dLv_coinValue >= SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax)
-        {
-            ShowInfo.Instance.Show("等级达到上限");
             return;
         }
         sd.Money -= (float)lv.coinValueNextCost;
@@ -227,7 +228,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
             coinValueLv.text = "金币价值(Lv" + sd.dLv_coinValue + ")";
         if (coinValueValue)
             coinValueValue.text = NumberT.NumberToSort(lv.coinValue);
-        var state = sd.Money >= (float)lv.coinValueNextCost;
+        var state = sd.Money >= (float)lv.coinValueNextCost && sd.dLv_coinValue < SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax;
         SetButtonState(coinValueButton, state);
         SSSS(state, lableLvUpState_3, coinValueButton, LvUpEnable_3);
         #endregion
@@ -260,15 +261,15 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var sd = GameManager.Instance.saveData;
         var lv = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_coinValue2 - 1];
+        if (sd.dLv_coinValue2 >= SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax)
+        {
+            ShowInfo.Instance.Show("等级达到上限");
+            return;
+        }
         if (sd.Money < (float)lv.coinValueNextCost2)
         {
             OpenMoney2ToMoneyWindow();
             ShowInfo.Instance.Show("金币不足");
-            return;
-        }
-        if (sd.dLv_coinValue2 >= SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax)
-        {
-            ShowInfo.Instance.Show("等级达到上限");
             return;
         }
         sd.Money -= (float)lv.coinValueNextCost2;
@@ -288,7 +289,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
             coinValueLv2.text = "离线收益(Lv" + sd.dLv_coinValue2 + ")";
         if (coinValueValue2)
             coinValueValue2.text = NumberT.NumberToSort(lv.coinValue2);
-        var state = sd.Money >= (float)lv.coinValueNextCost2;
+        var state = sd.Money >= (float)lv.coinValueNextCost2 && sd.dLv_coinValue2 < SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax;
         SetButtonState(coinValueButton2, state);
         SSSS(state, lableLvUpState_3, coinValueButton2, LvUpEnable_3);
     }
@@ -511,7 +512,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
              sd.MoneyAddWithEffect(gm.TimeMoneyCur,
                GameD.SaveData.MoneyEffect.FlyMoney, new GameD.SaveData.MoneyChangePara()
                { beginPos = timeMoneyEffectPos.position, effectCount = 15 });
-             sd.lastClaimTimeMoney = DateTime.Now.ToString();
+             sd.lastClaimTimeMoney = DateTime.Now.ToString(CultureInfo.InvariantCulture);
              gm.FreshTimeMoneyClaimTimeFromSave();
              gm.TimeMoneyCur = 0;
              sd.Save();
@@ -527,7 +528,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
             sd.MoneyAddWithEffect(gm.TimeMoneyCur * 3,
               GameD.SaveData.MoneyEffect.FlyMoney, new GameD.SaveData.MoneyChangePara()
               { beginPos = timeMoneyEffectPos.position, effectCount = 45 });
-            sd.lastClaimTimeMoney = DateTime.Now.ToString();
+            sd.lastClaimTimeMoney = DateTime.Now.ToString(CultureInfo.InvariantCulture);
             gm.FreshTimeMoneyClaimTimeFromSave();
             gm.TimeMoneyCur = 0;
             sd.Save();
@@ -794,9 +795,9 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
 
         secondWeaponParaAValue.text = NumberT.NumberToSort(curDevConfigParaA.paraA[0] * 100, "0");
         secondWeaponParaBValue.text = NumberT.NumberToSort(curDevConfigParaB.paraB[0]);
-        var state = sd.Money >= (float)curDevConfigParaA.paraANextCost;
+        var state = sd.Money >= (float)curDevConfigParaA.paraANextCost && curWeapon2Save.paraLvA < sd.dLv_fireSpeed;
         SetButtonState(secondWeaponParaAButton, state);
-        var state2 = sd.Money >= (float)curDevConfigParaB.paraBNextCost;
+        var state2 = sd.Money >= (float)curDevConfigParaB.paraBNextCost && curWeapon2Save.paraLvB < sd.dLv_fireDamage;
         SetButtonState(secondWeaponParaBButton, state2);
         SSSS(state, lableLvUpState_2, secondWeaponParaAButton, LvUpEnable_2);
         SSSS(state2, lableLvUpState_2, secondWeaponParaBButton, LvUpEnable_2);

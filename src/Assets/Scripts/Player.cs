@@ -251,7 +251,7 @@ public class Player : SingleMono<Player>, IFuncHP
         {
             yield return null;
             t += Time.unscaledDeltaTime;
-            transform.position += Vector3.up * passLevelSpeed;
+            transform.position += Vector3.up * passLevelSpeed * Time.unscaledDeltaTime;
         }
     }
 
@@ -439,7 +439,7 @@ public class Player : SingleMono<Player>, IFuncHP
 
         for (int i = 0; i <= 5; i++)
         {
-            f.enabled = (i % 2) == 0;
+            f.enabled = (i % 2) == 1;
             yield return new WaitForSecondsRealtime(lightDelta);
         }
     }

@@ -173,8 +173,7 @@ public class GameFinishWindow : GameWindowBase<GameFinishWindow>
                 System.Action success;
                 if (vec.x >= vec.y)
                 {
-                    SingleMono<GameManager>.Instance.RandomGiftProcess.x = 0;
-                    success = () => superFinByAds = true;
+                    success = () => { SingleMono<GameManager>.Instance.RandomGiftProcess.x = 0; superFinByAds = true; };
                 }
                 else
                 {

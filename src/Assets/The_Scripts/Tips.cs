@@ -22,9 +22,9 @@ public class Tips : MonoBehaviour
     {
         if (SingleMono<GameManager>.Instance.gameFin.Value)
         {
-            text.text = success[Random.Range(0, indexSuccess++ % success.Count)];
+            text.text = success[indexSuccess++ % success.Count];
             return;
         }
-        text.text = fail[Random.Range(0, indexFail++ % fail.Count)];
+        text.text = fail[indexFail++ % fail.Count];
     }
 }

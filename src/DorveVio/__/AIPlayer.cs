@@ -56,7 +56,7 @@ public class AIPlayer : MonoBehaviour
         {
             yield return null;
             tExit += Time.deltaTime;
-            transform.position = Vector3.Lerp(p0, p1, tExit / inGameDuring);
+            transform.position = Vector3.Lerp(p0, p1, tExit / outGameDuring);
         }
 
         Destroy(gameObject);

@@ -188,7 +188,8 @@ public class CollisionBase : MonoBehaviour
 
     void OnDestroy()
     {
-        DestroyCreateExcute();
+        if (!destroyCreateFin)
+            DestroyCreateExcute();
     }
 
     void DestroyCreateExcute()

@@ -14,7 +14,7 @@ public class PixD : MonoBehaviour
         //如果材质为空，则直接输出渲染
         if (mat == false)
         {
-            Graphics.Blit(source, (RenderTexture)null);
+            Graphics.Blit(source, destination);
             return;
         }
 

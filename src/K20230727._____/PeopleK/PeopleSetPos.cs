@@ -72,7 +72,7 @@ namespace People
                 }
 
                 print(tempApplyOffset);
-                targetObj.transform.position = targetPos.position;
+                targetObj.transform.position = originalPos;
                 targetObj.transform.position += tempApplyOffset;
                 UnityEngine.Debug.DrawLine(targetPos.position, targetObj.transform.position, UnityEngine.Color.red);
                 if (ro)

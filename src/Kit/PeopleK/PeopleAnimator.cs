@@ -50,7 +50,7 @@ namespace People
         {
             for (int i = 0; i < animators.Length; i++)
             {
-                yield return new WaitForSeconds(delays[i]);
+                yield return new WaitForSeconds(delays[System.Math.Min(i, delays.Length - 1)]);
                 var animator = animators[i];
                 foreach (var para in animatorParaTriggers)
                     animator.SetTrigger(para.name);

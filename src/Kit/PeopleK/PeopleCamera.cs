@@ -23,7 +23,7 @@ namespace People
             Color sourceColor = target.backgroundColor;
             while (t < During)
             {
-                t += Time.deltaTime;
+                t += realTime ? Time.unscaledDeltaTime : Time.deltaTime;
                 yield return null;
 
                 if (controlColor)

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 namespace People
 {
@@ -16,10 +17,7 @@ namespace People
         {
             if (randomOrder)
             {
-                targets.Sort((a, b) =>
-                {
-                    return Random.Range(-1, 2);
-                });
+                targets = targets.OrderBy(q => Random.Range(0f, 1f)).ToList();
             }
             float wait = ProcessTime / targets.Count;
             foreach (var target in targets)

@@ -34,9 +34,10 @@ namespace People
                 hasLoop--;
                 float t = 0;
                 Color sourceColor = target.color;
+                Color[] sourceColorsEx = System.Array.ConvertAll(targetsEx, q => q.color);
                 while (t < During)
                 {
-                    t += Time.deltaTime;
+                    t += realTime ? Time.unscaledDeltaTime : Time.deltaTime;
                     yield return null;
                     System.Action<Img> act = image =>
                     {
@@ -50,6 +51,8 @@ namespace People
                     }
                 }
                 target.color = sourceColor;
+                for (int i = 0; i < targetsEx.Length; i++)
+                    targetsEx[i].color = sourceColorsEx[i];
             }
 
             Exit();

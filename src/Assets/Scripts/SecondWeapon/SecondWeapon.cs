@@ -35,7 +35,7 @@ public abstract class SecondWeaponBase : MonoBehaviour
 
     protected virtual void Update()
     {
-        bool newState = SingleMono<Player>.Instance.activeState == Player.ActiveState.Game && SingleMono<Player>.Instance.keyDown;
+        bool newState = activeState && SingleMono<Player>.Instance.activeState == Player.ActiveState.Game && SingleMono<Player>.Instance.keyDown;
         if (newState != StateOn)
         {
             StateOn = newState;

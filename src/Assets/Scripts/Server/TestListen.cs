@@ -8,17 +8,18 @@ using System.Text;
 public class Test : MonoBehaviour
 {
   const int listenPort = 11000;
+  UdpClient listener;
   IEnumerator Start()
   {
-        UdpClient listener = new UdpClient(listenPort);
+        listener = new UdpClient(listenPort);
         IPEndPoint groupEP = new IPEndPoint(IPAddress.Any, listenPort);
 
 
-
+        print("Waiting for broadcast");
         while (true)
         {
+            if (listener.Available > 0)
             {
-                print("Waiting for broadcast");
                 byte[] bytes = listener.Receive(ref groupEP);
 
                 print($"Received broadcast from {groupEP} :");
@@ -28,4 +29,9 @@ public class Test : MonoBehaviour
         }
 
     }
+
+  void OnDestroy()
+  {
+        listener?.Close();
+  }
 }

@@ -2,6 +2,7 @@ using GameD;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -33,11 +34,11 @@ public class GameManager : GameD.GameManagerBase<GameManager>
         if (string.IsNullOrEmpty(saveData.lastClaimTimeMoney))
         {
             lastClaimTimeMoney = DateTime.Now;
-            saveData.lastClaimTimeMoney = DateTime.Now.ToString();
+            saveData.lastClaimTimeMoney = DateTime.Now.ToString(CultureInfo.InvariantCulture);
         }
         else
         {
-            lastClaimTimeMoney = DateTime.Parse(saveData.lastClaimTimeMoney);
+            lastClaimTimeMoney = DateTime.Parse(saveData.lastClaimTimeMoney, CultureInfo.InvariantCulture);
         }
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace GameD
@@ -33,7 +34,7 @@ namespace GameD
                 return false;
             if (!string.IsNullOrEmpty(PlayerPrefs.GetString("SaveData")))
                 SaveData.Load();
-            if (DateTime.TryParse(SaveData.lastOnlineTime, out var t))
+            if (DateTime.TryParse(SaveData.lastOnlineTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out var t))
                 lastOnlineTime = t;
             return true;
         }
@@ -42,11 +43,11 @@ namespace GameD
         {
             base.Start();
             var sd = SaveData;
-            var change = DateTime.TryParse(sd.lastLoginTime, out var last) ? (DateTime.Today - last.Date).Days : 1;
+            var change = DateTime.TryParse(sd.lastLoginTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out var last) ? (DateTime.Today - last.Date).Days : 1;
             if (change != 0)
             {
                 sd.ContiueLoginDay = change == 1 ? sd.ContiueLoginDay + 1 : 1;
-                sd.lastLoginTime = DateTime.Now.ToString();
+                sd.lastLoginTime = DateTime.Now.ToString(CultureInfo.InvariantCulture);
                 sd.Save();
             }
             LoginTriggered?.Invoke(change);
