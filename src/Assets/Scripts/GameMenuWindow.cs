@@ -123,7 +123,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         fireSpeedValue.text = lv.fireSpeed.ToString();
         var state = sd.Money >= (float)lv.fireSpeedNextCost && sd.dLv_fireSpeed < SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax;
         SetButtonState(fireSpeedButton, state);
-        SSSS(state, lableLvUpState_1, fireSpeedButton, LvUpEnable_1);
+        SetLvUpState(state, lableLvUpState_1, fireSpeedButton, LvUpEnable_1);
     }
     #endregion
 
@@ -175,7 +175,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         fireDamageValue.text = NumberT.NumberToSort(lv.fireDamage);
         var state = sd.Money >= (float)lv.fireDamageNextCost && sd.dLv_fireDamage < SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax;
         SetButtonState(fireDamageButton, state);
-        SSSS(state, lableLvUpState_1, fireDamageButton, LvUpEnable_1);
+        SetLvUpState(state, lableLvUpState_1, fireDamageButton, LvUpEnable_1);
     }
     #endregion
 
@@ -230,7 +230,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
             coinValueValue.text = NumberT.NumberToSort(lv.coinValue);
         var state = sd.Money >= (float)lv.coinValueNextCost && sd.dLv_coinValue < SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax;
         SetButtonState(coinValueButton, state);
-        SSSS(state, lableLvUpState_3, coinValueButton, LvUpEnable_3);
+        SetLvUpState(state, lableLvUpState_3, coinValueButton, LvUpEnable_3);
         #endregion
 
         #region Coin2
@@ -291,13 +291,13 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
             coinValueValue2.text = NumberT.NumberToSort(lv.coinValue2);
         var state = sd.Money >= (float)lv.coinValueNextCost2 && sd.dLv_coinValue2 < SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax;
         SetButtonState(coinValueButton2, state);
-        SSSS(state, lableLvUpState_3, coinValueButton2, LvUpEnable_3);
+        SetLvUpState(state, lableLvUpState_3, coinValueButton2, LvUpEnable_3);
     }
     #endregion
 
-    void SSSS(bool e, List<object> list, object addItem, GameObject enableObj)
+    void SetLvUpState(bool canLvUp, List<object> list, object addItem, GameObject enableObj)
     {
-        if (e)
+        if (canLvUp)
         {
             if (!list.Contains(addItem))
                 list.Add(addItem);
@@ -799,8 +799,8 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         SetButtonState(secondWeaponParaAButton, state);
         var state2 = sd.Money >= (float)curDevConfigParaB.paraBNextCost && curWeapon2Save.paraLvB < sd.dLv_fireDamage;
         SetButtonState(secondWeaponParaBButton, state2);
-        SSSS(state, lableLvUpState_2, secondWeaponParaAButton, LvUpEnable_2);
-        SSSS(state2, lableLvUpState_2, secondWeaponParaBButton, LvUpEnable_2);
+        SetLvUpState(state, lableLvUpState_2, secondWeaponParaAButton, LvUpEnable_2);
+        SetLvUpState(state2, lableLvUpState_2, secondWeaponParaBButton, LvUpEnable_2);
         Player.Instance.SetSecondWeaponDamage(curWeapon2Config.devStar[curWeapon2Save.paraLvA - 1].paraA, curWeapon2Config.devStar[curWeapon2Save.paraLvB - 1].paraB)
             ;
     }
