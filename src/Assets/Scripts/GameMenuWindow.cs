@@ -28,7 +28,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     public void ClickPlay()
     {
         var sd = GameManager.Instance.saveData;
-        var cost = (int)SingletonConfigInResource<GameConfig>.Instance.playGameCost;
+        var cost = SingletonConfigInResource<GameConfig>.Instance.playGameCost;
         if (sd.Energy < cost)
         {
             ShowInfo.Instance.Show("体力不足");
