@@ -488,12 +488,12 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         var cfg = SingletonConfigInResource<GameConfig>.Instance;
         var sd = GameManager.Instance.saveData;
         var gm = GameManager.Instance;
-        var now = (DateTime.Now - gm.lastClaimTimeMoney + new TimeSpan(0, 0, (int)(cfg.timeMoney_everySecondGotOne * 0.5f)));
+        var elapsed = (DateTime.Now - gm.lastClaimTimeMoney + new TimeSpan(0, 0, (int)(cfg.timeMoney_everySecondGotOne * 0.5f)));
         var cap = new TimeSpan(cfg.timeMoney_maxHour, 0, 0);
-        gm.TimeMoneyCur = cfg.developDataSet[sd.dLv_coinValue2 - 1].coinValue2 * (ulong)((cap < now ? cap : now).TotalSeconds / cfg.timeMoney_everySecondGotOne);
+        gm.TimeMoneyCur = cfg.developDataSet[sd.dLv_coinValue2 - 1].coinValue2 * (ulong)((cap < elapsed ? cap : elapsed).TotalSeconds / cfg.timeMoney_everySecondGotOne);
 
         timeMoneyValueText.text = NumberT.NumberToSort(gm.TimeMoneyCur);
-        var trueCountDown = cap < now ? new TimeSpan(0, 0, 0) : cap - now;
+        var trueCountDown = cap < elapsed ? new TimeSpan(0, 0, 0) : cap - elapsed;
         timeMoneyCountDownText.text = trueCountDown.ToString(@"hh\:mm");
     }
 
