@@ -74,11 +74,11 @@ public class GameMissionWindow : GameWindowBase<GameMissionWindow>
         isFirest = false;
         foreach (var item in missionConfigDay)
         {
-            jt(item, true);
+            CreateMissionItem(item, true);
         }
         foreach (var item in missionConfigAll)
         {
-            jt(item, false);
+            CreateMissionItem(item, false);
         }
         var sd = SingleMono<GameManager>.Instance.saveData;
         sd.Money2Change += Sd_Money2Change;
@@ -180,7 +180,7 @@ public class GameMissionWindow : GameWindowBase<GameMissionWindow>
         allRed.SetActive(false);
     }
 
-    MissionItem jt(MissionStr config, bool dayElseAll)
+    MissionItem CreateMissionItem(MissionStr config, bool dayElseAll)
     {
         var item = Instantiate(dayElseAll ? dayItem : allItem, dayElseAll ? dayItem.transform.parent : allItem.transform.parent);
         item.config = config;
