@@ -170,9 +170,9 @@ public class MissionItem : MonoBehaviour
                 break;
         }
         info.text = $"{start}\r\n({(cur > config.TargetValue ? config.TargetValue : cur)}/{config.TargetValue})";
-        var clf = ClaimFin;
-        claim.interactable = cur >= config.TargetValue && !clf;
-        if (clf)
+        var claimed = ClaimFin;
+        claim.interactable = cur >= config.TargetValue && !claimed;
+        if (claimed)
         {
             claim.GetComponentInChildren<Text>().text = "已领取";
             transform.SetAsLastSibling();
