@@ -20,7 +20,7 @@ public class GameBac : SingleMono<GameBac>
     public void Shock()
     {
         GameConfig config = SingletonConfigInResource<GameConfig>.Instance;
-        var tweener = transform.DOShakePosition(config.Shock_during, config.Shock_strengthBac, config.Shock_force)
+        transform.DOShakePosition(config.Shock_during, config.Shock_strengthBac, config.Shock_force)
             .OnComplete(() => transform.localPosition = Vector3.zero);
     }
 

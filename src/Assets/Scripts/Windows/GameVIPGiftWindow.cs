@@ -56,7 +56,6 @@ public class GameVIPGiftWindow : GameWindowBase<GameVIPGiftWindow>
     void Start ()
     {
         ClaimButton.onClick.AddListener (Claim);
-        var saveData = SingleMono<GameManager>.Instance.saveData;
     }
     private void Claim ()
     {
