@@ -129,12 +129,12 @@ public class GameFinishWindow : GameWindowBase<GameFinishWindow>
     }
 
 
-    void MoneyClaim(bool Claim3X)
+    void MoneyClaim(bool claim3X)
     {
         if (claimFin)
             return;
         claimFin = true;
-        if (Claim3X)
+        if (claim3X)
         {
             TJGsa.Event("PassAD3");
             var vec = SingleMono<GameManager>.Instance.RandomGiftProcess;
@@ -148,7 +148,7 @@ public class GameFinishWindow : GameWindowBase<GameFinishWindow>
             TJGsa.Event("PassGold");
             TJGsa.Bonus(new TJGsa.Param() { source = 2, coin = SingleMono<GameManager>.Instance.moneyCurCurLevel });
         }
-        StartCoroutine(MoneyClaimProcess(Claim3X));
+        StartCoroutine(MoneyClaimProcess(claim3X));
     }
 
     IEnumerator MoneyClaimProcess(bool claim3X)
