@@ -9,7 +9,7 @@ public class GameMenuSecondWeaponItem : MonoBehaviour, IPointerClickHandler
     public Image lockMask;
     public int LockLevel;
 
-    Toggle t;
+    Toggle toggle;
     private void OnEnable()
     {
         lockMask.enabled = SingleMono<GameManager>.Instance.saveData.curLevel<=LockLevel;
@@ -21,12 +21,12 @@ public class GameMenuSecondWeaponItem : MonoBehaviour, IPointerClickHandler
             SingleMono<ShowInfo>.Instance.Show($"通过第{LockLevel}关后解锁");
             return;
         }
-        t.isOn = !t.isOn;
+        toggle.isOn = !toggle.isOn;
     }
 
     void Start()
     {
-        t = GetComponent<Toggle>();
-        t.onValueChanged.AddListener((bool b) => { if (b) SingleMono<GameMenuWindow>.Instance.SelectSecondWeapon(weaponName); });
+        toggle = GetComponent<Toggle>();
+        toggle.onValueChanged.AddListener((bool b) => { if (b) SingleMono<GameMenuWindow>.Instance.SelectSecondWeapon(weaponName); });
     }
 }
