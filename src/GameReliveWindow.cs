@@ -68,7 +68,7 @@ public class GameReliveWindow : GameWindowBase<GameReliveWindow>
 
     }
 
-    const float countDownTParent = 5;
+    const float countDownDuration = 5;
     public override void Show(WindowAniType? effectAni = null)
     {
         base.Show(effectAni);
@@ -85,7 +85,7 @@ public class GameReliveWindow : GameWindowBase<GameReliveWindow>
 
     IEnumerator CountDownProcess()
     {
-        var t = countDownTParent;
+        var t = countDownDuration;
         while (t > 0)
         {
             while (countDownPauseWaitAds)
@@ -95,7 +95,7 @@ public class GameReliveWindow : GameWindowBase<GameReliveWindow>
 
             yield return null;
             t -= Time.unscaledDeltaTime;
-            reliveCountDownImg.fillAmount = t / countDownTParent;
+            reliveCountDownImg.fillAmount = t / countDownDuration;
         }
         Close();
         yield return new WaitForSecondsRealtime(0.5f);
