@@ -101,7 +101,7 @@ public class GameReliveWindow : GameWindowBase<GameReliveWindow>
         yield return new WaitForSecondsRealtime(0.5f);
         SingleMono<GameManager>.Instance.GameFailReal();
     }
-    IEnumerator TTT()
+    IEnumerator AdsFailProcess()
     {
         yield return new WaitForSecondsRealtime(2);
         countDownPauseWaitAds = false;
