@@ -14,9 +14,9 @@ public class GameFruitInfoWindow : GameWindowBase<GameFruitInfoWindow>
     public override void Show(WindowAniType? effectAni = null)
     {
         base.Show(effectAni);
-        var level = SingleMono<GameManager>.Instance.saveData.curLevel / 5;
+        var levelGroup = SingleMono<GameManager>.Instance.saveData.curLevel / 5;
         var strs = SingletonConfigInResource<GameConfig>.Instance.virusConfigStrs;
-        var s = strs[level % strs.Length];
+        var s = strs[levelGroup % strs.Length];
         head.text = s.showName ?? "";
         info.text = s.showInfo ?? "";
         img.sprite = s.img;
