@@ -28,12 +28,12 @@ public class Move_Follow : MoveBase
                 case TargetType.Virus:
                 {
                     var pos = transform.position;
-                    var vice = SingleMono<Creater>.Instance.virusesLive
+                    var nearest = SingleMono<Creater>.Instance.virusesLive
                         .OrderBy(q => Vector2.Distance(q.transform.position, pos)).FirstOrDefault();
 
-                    if (vice != null)
+                    if (nearest != null)
                     {
-                        target = vice.transform;
+                        target = nearest.transform;
                     }
                 }
                     break;
