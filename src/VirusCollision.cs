@@ -12,17 +12,17 @@ public class VirusCollision : VirusAttrBase
 		{
 			return;
 		}
-		var sw = collision.gameObject.GetComponentInParent<VirusCommon>();
+		var other = collision.gameObject.GetComponentInParent<VirusCommon>();
 		var tag = collision.gameObject.tag;
 		if (tag != "Virus")
 		{
 			return;
 		}
-		if (!(virusCommon.inGameArea && sw.inGameArea))
+		if (!(virusCommon.inGameArea && other.inGameArea))
 		{
 			return;
 		}
-		if (sw.LockState_Damage.Count > 0)
+		if (other.LockState_Damage.Count > 0)
 		{
 			return;
 		}
