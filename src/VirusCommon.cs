@@ -334,7 +334,7 @@ public class VirusCommon : MonoBehaviour, IFuncHP
 		}
 		set
 		{
-			dropMoney = (ulong)(value > 0 ? value : 1);
+			dropMoney = value > 0 ? value : 1;
 		}
 	}
 
