@@ -422,9 +422,9 @@ public class VirusCommon : MonoBehaviour, IFuncHP
 					Drop();
 				}
 
-				var h = SingleMono<GameManager>.Instance;
+				var gm = SingleMono<GameManager>.Instance;
 				{//道具
-					if (h.toolItemDropLeft > 0)
+					if (gm.toolItemDropLeft > 0)
 					{
 						var config = SingletonConfigInResource<GameConfig>.Instance;
 						if (UnityEngine.Random.Range(0f, 1f) < config.toolItemChance)
@@ -434,14 +434,14 @@ public class VirusCommon : MonoBehaviour, IFuncHP
 							{
 								count = 2;
 							}
-							h.toolItemDropLeft -= count;
+							gm.toolItemDropLeft -= count;
 
 							{
 								for (int i = 0; i < count; i++)
 								{
 									var level = SingleMono<GameManager>.Instance.saveData.curLevel;
-									int s = level > config.toolItems.Length - 4 ? UnityEngine.Random.Range(0, config.toolItems.Length) : level - 1;
-									GameAreaEx.CreateObjInGameArea(config.toolItems[s].toolItem, transform.position);
+									int toolIndex = level > config.toolItems.Length - 4 ? UnityEngine.Random.Range(0, config.toolItems.Length) : level - 1;
+									GameAreaEx.CreateObjInGameArea(config.toolItems[toolIndex].toolItem, transform.position);
 								}
 							}
 						}
