@@ -11,20 +11,20 @@ public class VirusJoker : VirusAttrBase
         while (true)
         {
             yield return new WaitForSeconds(skillCd);
-            int t = 0;
+            int offset = 0;
             if (virusCommon.SizeLevel <= 1)
             {
-                t = 1;
+                offset = 1;
             }
             else if (virusCommon.SizeLevel >= 4)
             {
-                t = -1;
+                offset = -1;
             }
             else
             {
-                t = UnityEngine.Random.Range(0, 2) == 0 ? -1 : 1;
+                offset = UnityEngine.Random.Range(0, 2) == 0 ? -1 : 1;
             }
-            virusCommon.sizeLevelOffset = t;
+            virusCommon.sizeLevelOffset = offset;
             virusCommon.SizeLevel = virusCommon.SizeLevel;
             yield return new WaitForSeconds(skillStill);
             virusCommon.sizeLevelOffset = 0;
