@@ -192,8 +192,7 @@ public class Money : MoneyBase
             newInsG.transform.position = pos;
             newInsG.SetActive(true);
             effects.Add(newInsG);
-            var v = i + 1 == paras.effectCount ? newValue : oldValue + addEvery * i;
-            float? rValue = v;
+            float? rValue = i + 1 == paras.effectCount ? newValue : oldValue + addEvery * i;
             if (i == paras.effectCount - 1)
             {
                 rValue = null;
