@@ -8,11 +8,11 @@ public class VirusSlow : VirusAttrBase
     public float speedBuffP = 0.5f;
     public LineRenderer lr_ins;
 
-    private object c = new object();
+    private object slowKey = new object();
 
     private void OnDestroy()
     {
-        Player.Instance.speeds.Remove(c);
+        Player.Instance.speeds.Remove(slowKey);
     }
     IEnumerator Start()
     {
@@ -28,12 +28,12 @@ public class VirusSlow : VirusAttrBase
                     transform.position,
                     p.transform.position
                 });
-                p.speeds[c] = speedBuffP;
+                p.speeds[slowKey] = speedBuffP;
             }
             else
             {
                 lr_ins.positionCount = 0;
-                p.speeds.Remove(c);
+                p.speeds.Remove(slowKey);
             }
             yield return null;
             state = false;
