@@ -165,7 +165,7 @@ public class VirusCommon : MonoBehaviour, IFuncHP
 	Color GetColorCur()
 	{
 		var atkes = SingleMono<Player>.Instance.FireDamage * (ulong)SingleMono<Player>.Instance.FireSpeed;
-		var c1 = (float)Hp / ((float)atkes);
+		var hpP = (float)Hp / ((float)atkes);
 
 		Color c, cNext;
 		c = cNext = Color.white;
@@ -174,7 +174,7 @@ public class VirusCommon : MonoBehaviour, IFuncHP
 		var cfgs = SingletonConfigInResource<GameConfig>.Instance.colorHpStrs;
 		for (int i = cfgs.Length - 1; i >= 0; i--)
 		{
-			if (c1 > cfgs[i].playerFireForceP * atkes)
+			if (hpP > cfgs[i].playerFireForceP * atkes)
 			{
 				cNext = c = cfgs[i].color;
 				p = 0f;
@@ -185,7 +185,7 @@ public class VirusCommon : MonoBehaviour, IFuncHP
 				else
 				{
 					cNext = cfgs[i + 1].color;
-					p = (c1 - cfgs[i].playerFireForceP * atkes) / (cfgs[i + 1].playerFireForceP * atkes - cfgs[i].playerFireForceP * atkes);
+					p = (hpP - cfgs[i].playerFireForceP * atkes) / (cfgs[i + 1].playerFireForceP * atkes - cfgs[i].playerFireForceP * atkes);
 					break;
 				}
 			}
