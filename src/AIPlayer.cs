@@ -34,8 +34,7 @@ public class AIPlayer : MonoBehaviour
         //到位之后再显示
         loginStateOn = true;
         tStill = 0;
-        var pf = GetComponent<PlayerFly>();
-        pf?.EnterFight();
+        GetComponent<PlayerFly>()?.EnterFight();
         while (tStill < StillDuring)
         {
             yield return null;
