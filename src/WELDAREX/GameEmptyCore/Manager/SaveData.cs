@@ -51,9 +51,9 @@ namespace GameD
         {
             get => money; set
             {
-                var oldValue = value - money;
+                var change = value - money;
                 money = value;
-                MoneyChange?.Invoke(oldValue, MoneyEffect.NoCommonEffect, new());
+                MoneyChange?.Invoke(change, MoneyEffect.NoCommonEffect, new());
             }
         }
 
@@ -69,9 +69,9 @@ namespace GameD
         {
             get => money2; set
             {
-                var oldValue = value - money2;
+                var change = value - money2;
                 money2 = value;
-                Money2Change?.Invoke(oldValue, MoneyEffect.NoCommonEffect, new());
+                Money2Change?.Invoke(change, MoneyEffect.NoCommonEffect, new());
             }
         }
 
@@ -132,9 +132,9 @@ namespace GameD
                     else if (value > SingletonConfigInResource<GameConfig>.Instance.MaxEnergy)
                         value = SingletonConfigInResource<GameConfig>.Instance.MaxEnergy;
                 }
-                float oldValue = value - energy;
+                float change = value - energy;
                 energy = value;
-                EnergyChange?.Invoke(oldValue, MoneyEffect.NoCommonEffect, new());
+                EnergyChange?.Invoke(change, MoneyEffect.NoCommonEffect, new());
             }
         }
         /// <param name="v">增加的量</param>
