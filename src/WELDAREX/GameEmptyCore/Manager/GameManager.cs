@@ -90,11 +90,10 @@ public class GameManager : GameD.GameManagerBase<GameManager>
     /// <returns></returns>
     IEnumerator TickCountDown()
     {
-        var t_ = 1f / SingletonConfigInResource<GameConfig>.Instance.minuteRecover;
-        int i = (int)t_ / 1;
-        var floatP = t_ % 1 * 60;
-        int j = (int)floatP;
-        var all = new TimeSpan(0, i, j);
+        var minutes = 1f / SingletonConfigInResource<GameConfig>.Instance.minuteRecover;
+        int wholeMinutes = (int)minutes;
+        int seconds = (int)(minutes % 1 * 60);
+        var all = new TimeSpan(0, wholeMinutes, seconds);
         var reduce = new TimeSpan(0, 0, 1);
         while (all.TotalSeconds>0)
         {
