@@ -24,14 +24,14 @@ namespace People
         }
         IEnumerator Process()
         {
-            int hasLoop = 1;
+            int loopsLeft = 1;
             if (loop)
             {
-                hasLoop = loopCount == 0 ? 9999 : loopCount;
+                loopsLeft = loopCount == 0 ? 9999 : loopCount;
             }
-            while (hasLoop > 0)
+            while (loopsLeft > 0)
             {
-                hasLoop--;
+                loopsLeft--;
                 float t = 0;
                 Color sourceColor = target.color;
                 Color[] sourceColorsEx = System.Array.ConvertAll(targetsEx, q => q.color);
