@@ -29,8 +29,7 @@ namespace People
 
                 for (int j = 0; j < posB.Length; j++)
                 {
-                    var t = StartCoroutine(moveTarget(targets[j], posB[j], wait));
-                    coroutines.Add(t);
+                    coroutines.Add(StartCoroutine(moveTarget(targets[j], posB[j], wait)));
                 }
 
                 if (RealTime)
