@@ -46,7 +46,7 @@ namespace People
 
             foreach (var targetObj in targetObjs_SelfIfNull)
             {
-                var originalPos = targetObj.transform.position;
+                var newPos = targetObj.transform.position;
 
                 var offset = targetObj.transform.position - sourcePos_SelfIfNull.position;
 
@@ -55,24 +55,24 @@ namespace People
                 var tempApplyOffset = Vector3.zero;
                 if (x)
                 {
-                    originalPos.x = targetPos.position.x;
+                    newPos.x = targetPos.position.x;
                     tempApplyOffset.x = offset.x;
                 }
 
                 if (y)
                 {
-                    originalPos.y = targetPos.position.y;
+                    newPos.y = targetPos.position.y;
                     tempApplyOffset.y = offset.y;
                 }
 
                 if (z)
                 {
-                    originalPos.z = targetPos.position.z;
+                    newPos.z = targetPos.position.z;
                     tempApplyOffset.z = offset.z;
                 }
 
                 print(tempApplyOffset);
-                targetObj.transform.position = originalPos;
+                targetObj.transform.position = newPos;
                 targetObj.transform.position += tempApplyOffset;
                 UnityEngine.Debug.DrawLine(targetPos.position, targetObj.transform.position, UnityEngine.Color.red);
                 if (ro)
