@@ -11,11 +11,11 @@ public static class NumberT
     public static string NumberToSort(this float self, string format = "0.0")
     {
         float t = self;
-        int cur = -1;
-        while (t >= 1000 && cur < Tail.Length - 1)
+        int tailIndex = -1;
+        while (t >= 1000 && tailIndex < Tail.Length - 1)
         {
             t /= 1000;
-            cur++;
+            tailIndex++;
         }
         string r = "";
         if (t % 1 <= 0.001f)
@@ -23,14 +23,14 @@ public static class NumberT
             // 整数的去掉小数部分 此处整数指的是中间的进行几次的整数部分格式化
             if (format.Contains("."))
             { 
-                int indexRem1 = format.IndexOf('.');
-                format = format.Remove(indexRem1);
+                int dotIndex = format.IndexOf('.');
+                format = format.Remove(dotIndex);
             }
         }
         r = t.ToString(format);
-        if (cur >= 0)
+        if (tailIndex >= 0)
         {
-            return r + Tail[cur];
+            return r + Tail[tailIndex];
         }
         return r;
     }
