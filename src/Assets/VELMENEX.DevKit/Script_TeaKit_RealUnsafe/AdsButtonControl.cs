@@ -15,14 +15,14 @@ namespace GameD
         [ContextMenu("TestDeal")]
         void Deal()
         {
-            var emc = GetComponent<MuteControlActiveState>();
+            var muteControl = GetComponent<MuteControlActiveState>();
             if (SingleMono<GameManager>.Instance.AdsButtonOn)
             {
-                emc.control.Remove(this);
+                muteControl.control.Remove(this);
             }
             else
             {
-                emc.control.Add(this);
+                muteControl.control.Add(this);
             }
         }
     }
