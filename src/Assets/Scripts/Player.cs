@@ -428,7 +428,7 @@ public class Player : SingleMono<Player>, IFuncHP
 
     public System.Collections.IEnumerator DeathReasonShow()
     {
-        var f = (SpriteRenderer)transform.Find("Head").GetComponentInChildren<SpriteRenderer>();
+        var headRenderer = transform.Find("Head").GetComponentInChildren<SpriteRenderer>();
 
         if (deathLight)
         {
@@ -439,7 +439,7 @@ public class Player : SingleMono<Player>, IFuncHP
 
         for (int i = 0; i <= 5; i++)
         {
-            f.enabled = (i % 2) == 1;
+            headRenderer.enabled = (i % 2) == 1;
             yield return new WaitForSecondsRealtime(lightDelta);
         }
     }
