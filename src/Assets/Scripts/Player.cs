@@ -291,15 +291,15 @@ public class Player : SingleMono<Player>, IFuncHP
         {
             for (int i = 0; i < count; i += 2)
             {
-                var go = Vector3.right * offset * (0.5f + i / 2);
-                CreateBulletAtPos(FirePoint.position, FirePoint.position + go);
-                var go_n = -Vector3.right * offset * (0.5f + i / 2);
-                CreateBulletAtPos(FirePoint.position, FirePoint.position + go_n);
+                var rightShift = Vector3.right * offset * (0.5f + i / 2);
+                CreateBulletAtPos(FirePoint.position, FirePoint.position + rightShift);
+                var leftShift = -Vector3.right * offset * (0.5f + i / 2);
+                CreateBulletAtPos(FirePoint.position, FirePoint.position + leftShift);
 
                 if (ai != null && ai.loginStateOn)
                 {
-                    CreateBulletAtPos(ai.FirePoint.position, ai.FirePoint.position + go);
-                    CreateBulletAtPos(ai.FirePoint.position, ai.FirePoint.position + go_n);
+                    CreateBulletAtPos(ai.FirePoint.position, ai.FirePoint.position + rightShift);
+                    CreateBulletAtPos(ai.FirePoint.position, ai.FirePoint.position + leftShift);
                 }
             }
             count -= 2;
@@ -315,16 +315,16 @@ public class Player : SingleMono<Player>, IFuncHP
 
             for (int i = 1; i < count; i += 2)
             {
-                var go = Vector3.right * offset * (1 + i / 2);
-                var go_n = -Vector3.right * offset * (1 + i / 2);
+                var rightShift = Vector3.right * offset * (1 + i / 2);
+                var leftShift = -Vector3.right * offset * (1 + i / 2);
 
-                CreateBulletAtPos(FirePoint.position, FirePoint.position + go);
-                CreateBulletAtPos(FirePoint.position, FirePoint.position + go_n);
+                CreateBulletAtPos(FirePoint.position, FirePoint.position + rightShift);
+                CreateBulletAtPos(FirePoint.position, FirePoint.position + leftShift);
 
                 if (ai != null && ai.loginStateOn)
                 {
-                    CreateBulletAtPos(ai.FirePoint.position, ai.FirePoint.position + go);
-                    CreateBulletAtPos(ai.FirePoint.position, ai.FirePoint.position + go_n);
+                    CreateBulletAtPos(ai.FirePoint.position, ai.FirePoint.position + rightShift);
+                    CreateBulletAtPos(ai.FirePoint.position, ai.FirePoint.position + leftShift);
                 }
             }
             count--;
