@@ -334,44 +334,44 @@ public class Player : SingleMono<Player>, IFuncHP
   
     GameObject CreateBulletAtPos(Vector3 sPos, Vector3 tPos)
     {
-        var p = bullet;
+        var prefab = bullet;
         var gamePlayingUI = SingleMono<GamePlayingWindow>.Instance;
         if(gamePlayingUI.buffProcess_forceHit == null)
         {
             if (gamePlayingUI.buffProcess_moneyShot != null && gamePlayingUI.buffProcess_fireDamageAdd != null)
             {
-                p = bulletDamageGold;
+                prefab = bulletDamageGold;
             }
             else if (gamePlayingUI.buffProcess_moneyShot != null)
             {
-                p = bulletGold;
+                prefab = bulletGold;
             }
             else if (gamePlayingUI.buffProcess_fireDamageAdd != null)
             {
-                p = bulletDamage;
+                prefab = bulletDamage;
             }
         }
         else
         {
             if (gamePlayingUI.buffProcess_moneyShot != null && gamePlayingUI.buffProcess_fireDamageAdd != null)
             {
-                p = F_bulletDamageGold;
+                prefab = F_bulletDamageGold;
             }
             else if (gamePlayingUI.buffProcess_moneyShot != null)
             {
-                p = F_bulletGold;
+                prefab = F_bulletGold;
             }
             else if (gamePlayingUI.buffProcess_fireDamageAdd != null)
             {
-                p = F_bulletDamage;
+                prefab = F_bulletDamage;
             }
             else
             {
-                p = F_bullet;
+                prefab = F_bullet;
             }
         }
 
-        var go = Instantiate(p);
+        var go = Instantiate(prefab);
         go.gameObject.SetActive(true);
         go.transform.SetParent(SingleMono<GameArea>.Instance.transform);
         sPos = go.transform.position = Vector3.Lerp(sPos, tPos, 0.2f);
