@@ -18,8 +18,7 @@ public class SecondWeaponLaser : SecondWeaponBase
                 go.GetComponentInChildren<Collision_Bullet>().Damage = (ulong)paraB[0];
                Destroy(go, stillDuring);
             }
-            float index = paraA[1];
-            yield return new WaitForSeconds(1 / index);
+            yield return new WaitForSeconds(1 / paraA[1]);
         }
     }
 }
