@@ -86,10 +86,10 @@ public class Creater : SingleMono<Creater>
 
 		a(virusIndex + 1);
 
-		var level = SingleMono<GameManager>.Instance.saveData;
-		var levelHPPara = SingletonConfigInResource<GameConfig>.Instance.levelDataSet[level.curLevel - 1].hpPara;
+		var saveData = SingleMono<GameManager>.Instance.saveData;
+		var levelHPPara = SingletonConfigInResource<GameConfig>.Instance.levelDataSet[saveData.curLevel - 1].hpPara;
 		var playerForce = SingleMono<Player>.Instance.FireDamage * (ulong)SingleMono<Player>.Instance.FireSpeed;
-		var levelHPCount = (levelHPPara * playerForce) * level.curLevel + (level.curLevel * 100 * SingletonConfigInResource<GameConfig>.Instance.levelDataSet[level.curLevel - 1].hpPara2);
+		var levelHPCount = (levelHPPara * playerForce) * saveData.curLevel + (saveData.curLevel * 100 * SingletonConfigInResource<GameConfig>.Instance.levelDataSet[saveData.curLevel - 1].hpPara2);
 		this.levelLeft.x = this.levelLeft.y = levelHPCount * SingleMono<GameManager>.Instance.saveData.HardLvOffsetHP;
 		StartCoroutine(LevelProcess());
 	}
