@@ -67,7 +67,7 @@ public class Creater : SingleMono<Creater>
 		}
 
 		var allowNegative_ = virusIndex >= virusP.Length;
-		Action<int> a = index =>
+		Action<int> addVirus = index =>
 		{
 			if (index >= virusP.Length)
 			{
@@ -79,12 +79,12 @@ public class Creater : SingleMono<Creater>
 				this.virusesUse.Add(k.Prefab);
 			}
 		};
-		a(virusIndex);
-		a(virusIndex - 1);
-		a(virusIndex - 2);
-		a(virusIndex - 3);
+		addVirus(virusIndex);
+		addVirus(virusIndex - 1);
+		addVirus(virusIndex - 2);
+		addVirus(virusIndex - 3);
 
-		a(virusIndex + 1);
+		addVirus(virusIndex + 1);
 
 		var saveData = SingleMono<GameManager>.Instance.saveData;
 		var levelHPPara = SingletonConfigInResource<GameConfig>.Instance.levelDataSet[saveData.curLevel - 1].hpPara;
