@@ -48,16 +48,16 @@ public class ToolItem : MonoBehaviour
     public AudioClip audioClip;
     private void OnCollisionEnter2D(Collision2D collision)
     {
-        string t = collision.gameObject.tag;
+        string otherTag = collision.gameObject.tag;
         Wall wall = collision.gameObject.GetComponent<Wall>();
-        if (t == "WallSide" || t == "WallD" || t == "WallU")
+        if (otherTag == "WallSide" || otherTag == "WallD" || otherTag == "WallU")
         {
             if (wall != null)
             { 
                 MoveDir = Vector2.Reflect(MoveDir, wall.normal);
             }
         }
-        else if(t == "Player")
+        else if(otherTag == "Player")
         {
             Destroy(gameObject);
             SingleMono<GameManager>.Instance.PlayAudioClipOneShot(audioClip , SingletonConfigInResource<GameConfig>.Instance.Voice_gotToolItem);
