@@ -88,8 +88,8 @@ public class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
         TimeEx.RemoveTimeScale(SingleMono<GameManager>.Instance.gamePauseControl);
         var sd = SingleMono<GameManager>.Instance.saveData;
         var coinDropCount = SingletonConfigInResource<GameConfig>.Instance.levelDataSet[sd.curLevel - 1].coinDropCount;
-        var one = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_coinValue - 1].coinValue;
-        var all = (ulong)coinDropCount * one;
+        var coinValue = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_coinValue - 1].coinValue;
+        var all = (ulong)coinDropCount * coinValue;
         sd.Money += (float)all;
         SingleMono<ShowInfo>.Instance.Show("当前关卡取得金币" + NumberT.NumberToSort(all, "0.0"));
         SingleMono<GameManager>.Instance.GamePass();
