@@ -38,7 +38,7 @@ public class GameReliveWindow : GameWindowBase<GameReliveWindow>
                     };
 
 
-                if (SingleMono<GameMenuWindow>.Instance.AdsBuyMoneyReady)
+                if (SingleMono<GameMenuWindow>.Instance.AdsBuyMoney2Ready)
                 {
                     countDownPauseWaitAds = true;
                     skipAutoBuyRuby = true;

@@ -551,7 +551,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         GameMoney2WindowToEnergy.Instance.Show();
     }
 
-    public bool AdsBuyMoneyReady
+    public bool AdsBuyMoney2Ready
     {
         get
         {
@@ -623,7 +623,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     public void OpenBuyMoney2Window()
     {
         TJGsa.Event(new TJGsa.Param { id = "new_diam" });
-        if (AdsBuyMoneyReady)
+        if (AdsBuyMoney2Ready)
         {
             GameBuyMoney2Window.Instance.AdsToMoney2();
         }

@@ -8,7 +8,7 @@ public class GameBuyMoney2Window : GameWindowBase<GameBuyMoney2Window>
 
     public void AdsToMoney2()
     {
-        if (!SingleMono<GameMenuWindow>.Instance.AdsBuyMoneyReady)
+        if (!SingleMono<GameMenuWindow>.Instance.AdsBuyMoney2Ready)
         {
             SingleMono<ShowInfo>.Instance.Show("广告没有准备好");
             return;
