@@ -91,7 +91,7 @@ public class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
         var coinValue = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_coinValue - 1].coinValue;
         var all = (ulong)coinDropCount * coinValue;
         sd.Money += (float)all;
-        SingleMono<ShowInfo>.Instance.Show("当前关卡取得金币" + NumberT.NumberToSort(all, "0.0"));
+        SingleMono<ShowInfo>.Instance.Show("当前关卡取得金币" + NumberT.NumberToShort(all, "0.0"));
         SingleMono<GameManager>.Instance.GamePass();
     }
     #endregion

@@ -127,15 +127,15 @@ public class Money : MoneyBase
     {
         if (moneyType == MoneyType.LevelGotMoney)
         {
-            moneyText.text = NumberT.NumberToSort(SingleMono<GameManager>.Instance.moneyCurCurLevel);
+            moneyText.text = NumberT.NumberToShort(SingleMono<GameManager>.Instance.moneyCurCurLevel);
         }
         else if (moneyType == MoneyType.Money)
         {
-            moneyText.text = NumberT.NumberToSort(SingleMono<GameManager>.Instance.saveData.Money);
+            moneyText.text = NumberT.NumberToShort(SingleMono<GameManager>.Instance.saveData.Money);
         }
         else if (moneyType == MoneyType.Money2)
         {
-            moneyText.text = NumberT.NumberToSort(SingleMono<GameManager>.Instance.saveData.Money2);
+            moneyText.text = NumberT.NumberToShort(SingleMono<GameManager>.Instance.saveData.Money2);
         }
         else
         {
@@ -246,7 +246,7 @@ public class Money : MoneyBase
 
         if (rValue.HasValue)
         {
-            moneyText.text = NumberT.NumberToSort(rValue.Value);
+            moneyText.text = NumberT.NumberToShort(rValue.Value);
         }
         else
         {

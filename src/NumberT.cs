@@ -4,11 +4,11 @@ using UnityEngine;
 public static class NumberT
 {
     static readonly string Tail = "KMBTQ";
-    public static string NumberToSort(this ulong self, string format = "0.0")
+    public static string NumberToShort(this ulong self, string format = "0.0")
     {
-        return NumberToSort((float)self, format);
+        return NumberToShort((float)self, format);
     }
-    public static string NumberToSort(this float self, string format = "0.0")
+    public static string NumberToShort(this float self, string format = "0.0")
     {
         float t = self;
         int tailIndex = -1;

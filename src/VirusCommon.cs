@@ -153,7 +153,7 @@ public class VirusCommon : MonoBehaviour, IFuncHP
 			hp = value;
 			try
 			{
-				textHP.text = NumberT.NumberToSort(hp, "0.0");
+				textHP.text = NumberT.NumberToShort(hp, "0.0");
 			}
 			catch
 			{

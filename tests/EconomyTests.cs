@@ -53,10 +53,10 @@ public class EconomyTests : GameTest
         Assert.Equal(max, Cfg.weaponLevelMax);
         var d = Cfg.developDataSet[max - 1];
         var s = Screen();
-        Assert.Contains("(FireSpeedButton) 升级 " + NumberT.NumberToSort(d.fireSpeedNextCost), s);
-        Assert.Contains("(FireDamageButton) 升级 " + NumberT.NumberToSort(d.fireDamageNextCost), s);
-        Assert.Contains("(CoinValueButton) 升级 " + NumberT.NumberToSort(d.coinValueNextCost), s);
-        Assert.Contains("(OfflineIncomeButton) 升级 " + NumberT.NumberToSort(d.coinValueNextCost2), s);
+        Assert.Contains("(FireSpeedButton) 升级 " + NumberT.NumberToShort(d.fireSpeedNextCost), s);
+        Assert.Contains("(FireDamageButton) 升级 " + NumberT.NumberToShort(d.fireDamageNextCost), s);
+        Assert.Contains("(CoinValueButton) 升级 " + NumberT.NumberToShort(d.coinValueNextCost), s);
+        Assert.Contains("(OfflineIncomeButton) 升级 " + NumberT.NumberToShort(d.coinValueNextCost2), s);
         foreach (var b in new[] { "FireSpeedButton", "FireDamageButton", "CoinValueButton", "OfflineIncomeButton" })
         {
             Do("click", b);
@@ -68,11 +68,11 @@ public class EconomyTests : GameTest
         Do("click", "FireSpeedButton");
         Assert.Equal("等级达到上限", Toast);
 
-        Assert.Equal("999", NumberT.NumberToSort(999ul));
-        Assert.Equal("1.5K", NumberT.NumberToSort(1500ul));
-        Assert.Equal("25K", NumberT.NumberToSort(25000ul));
-        Assert.Equal("1.2M", NumberT.NumberToSort(1234567ul));
-        Assert.Equal("3B", NumberT.NumberToSort(3e9f, "0"));
+        Assert.Equal("999", NumberT.NumberToShort(999ul));
+        Assert.Equal("1.5K", NumberT.NumberToShort(1500ul));
+        Assert.Equal("25K", NumberT.NumberToShort(25000ul));
+        Assert.Equal("1.2M", NumberT.NumberToShort(1234567ul));
+        Assert.Equal("3B", NumberT.NumberToShort(3e9f, "0"));
         NoErrors();
     }
 
@@ -146,7 +146,7 @@ public class EconomyTests : GameTest
         var full = (ulong)(Cfg.timeMoney_maxHour * 3600 / Cfg.timeMoney_everySecondGotOne);
         var s = Screen();
         Assert.Contains("TimeMoneyCountDown: 00:00", s);
-        Assert.Contains("OfflineCoins: " + NumberT.NumberToSort(full), s);
+        Assert.Contains("OfflineCoins: " + NumberT.NumberToShort(full), s);
         Do("click", "OfflineClaimButton");
         Assert.Equal(full, Save.Money);
         NoErrors();

@@ -44,7 +44,7 @@ public partial class GameMoney2Window<T> : GameWindowBase<T> where T : GameMoney
         textCostSingle.text = $"{price}";
         if (transMoneyElseEnergy)
         {
-            textGot.text = "兑换" + NumberT.NumberToSort((ulong)price * 500ul * SingletonConfigInResource<GameConfig>.Instance.developDataSet[SingleMono<GameManager>.Instance.saveData.dLv_coinValue - 1].coinValue, "0.0");
+            textGot.text = "兑换" + NumberT.NumberToShort((ulong)price * 500ul * SingletonConfigInResource<GameConfig>.Instance.developDataSet[SingleMono<GameManager>.Instance.saveData.dLv_coinValue - 1].coinValue, "0.0");
         }
         else
         {

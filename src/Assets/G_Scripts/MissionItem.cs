@@ -20,7 +20,7 @@ public class MissionItem : MonoBehaviour
         {
             itemIcons[i].enabled = ((int)config.rewardType) == i;
         }
-        rewardCountText.text = NumberT.NumberToSort(config.rewardValue, "0.0");
+        rewardCountText.text = NumberT.NumberToShort(config.rewardValue, "0.0");
         if (config.missionType != GameMissionWindow.MissionStr.MissionType.DayCostRuby && config.missionType != GameMissionWindow.MissionStr.MissionType.DayOnlineTime)
         {
             adsCntrol.control.Add(config);

@@ -118,7 +118,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var sd = GameManager.Instance.saveData;
         var lv = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_fireSpeed - 1];
-        fireSpeedInfoDev.text = NumberT.NumberToSort(lv.fireSpeedNextCost);
+        fireSpeedInfoDev.text = NumberT.NumberToShort(lv.fireSpeedNextCost);
         fireSpeedLv.text = "射速(Lv" + sd.dLv_fireSpeed + ")";
         fireSpeedValue.text = lv.fireSpeed.ToString();
         var state = sd.Money >= (float)lv.fireSpeedNextCost && sd.dLv_fireSpeed < SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax;
@@ -170,9 +170,9 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var sd = GameManager.Instance.saveData;
         var lv = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_fireDamage - 1];
-        fireDamageInfoDev.text = NumberT.NumberToSort(lv.fireDamageNextCost);
+        fireDamageInfoDev.text = NumberT.NumberToShort(lv.fireDamageNextCost);
         fireDamageLv.text = "伤害(Lv" + sd.dLv_fireDamage + ")";
-        fireDamageValue.text = NumberT.NumberToSort(lv.fireDamage);
+        fireDamageValue.text = NumberT.NumberToShort(lv.fireDamage);
         var state = sd.Money >= (float)lv.fireDamageNextCost && sd.dLv_fireDamage < SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax;
         SetButtonState(fireDamageButton, state);
         SetLvUpState(state, lableLvUpState_1, fireDamageButton, LvUpEnable_1);
@@ -223,11 +223,11 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var sd = GameManager.Instance.saveData;
         var lv = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_coinValue - 1];
-        coinValueInfoDev.text = NumberT.NumberToSort(lv.coinValueNextCost);
+        coinValueInfoDev.text = NumberT.NumberToShort(lv.coinValueNextCost);
         if (coinValueLv)
             coinValueLv.text = "金币价值(Lv" + sd.dLv_coinValue + ")";
         if (coinValueValue)
-            coinValueValue.text = NumberT.NumberToSort(lv.coinValue);
+            coinValueValue.text = NumberT.NumberToShort(lv.coinValue);
         var state = sd.Money >= (float)lv.coinValueNextCost && sd.dLv_coinValue < SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax;
         SetButtonState(coinValueButton, state);
         SetLvUpState(state, lableLvUpState_3, coinValueButton, LvUpEnable_3);
@@ -284,11 +284,11 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var sd = GameManager.Instance.saveData;
         var lv = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_coinValue2 - 1];
-        coinValueInfoDev2.text = NumberT.NumberToSort(lv.coinValueNextCost2);
+        coinValueInfoDev2.text = NumberT.NumberToShort(lv.coinValueNextCost2);
         if (coinValueLv2)
             coinValueLv2.text = "离线收益(Lv" + sd.dLv_coinValue2 + ")";
         if (coinValueValue2)
-            coinValueValue2.text = NumberT.NumberToSort(lv.coinValue2);
+            coinValueValue2.text = NumberT.NumberToShort(lv.coinValue2);
         var state = sd.Money >= (float)lv.coinValueNextCost2 && sd.dLv_coinValue2 < SingletonConfigInResource<GameConfig>.Instance.weaponLevelMax;
         SetButtonState(coinValueButton2, state);
         SetLvUpState(state, lableLvUpState_3, coinValueButton2, LvUpEnable_3);
@@ -351,7 +351,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         buyMoney2Button.onClick.AddListener(OpenBuyMoney2Window);
         buyMoney2CountDownText.text = $"可领取";
         buyMoneyAdsCountDownText.text = $"可领取";
-        buyMoneyAdsCount.text = $"{NumberT.NumberToSort(2500 * SingletonConfigInResource<GameConfig>.Instance.developDataSet[GameManager.Instance.saveData.dLv_coinValue - 1].coinValue)}";
+        buyMoneyAdsCount.text = $"{NumberT.NumberToShort(2500 * SingletonConfigInResource<GameConfig>.Instance.developDataSet[GameManager.Instance.saveData.dLv_coinValue - 1].coinValue)}";
 
         GameManager.Instance.saveData.MoneyChange += SaveData_MoneyChange;
         StartCoroutine(TimeMoneyBeat());
@@ -492,7 +492,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         var cap = new TimeSpan(cfg.timeMoney_maxHour, 0, 0);
         gm.TimeMoneyCur = cfg.developDataSet[sd.dLv_coinValue2 - 1].coinValue2 * (ulong)((cap < elapsed ? cap : elapsed).TotalSeconds / cfg.timeMoney_everySecondGotOne);
 
-        timeMoneyValueText.text = NumberT.NumberToSort(gm.TimeMoneyCur);
+        timeMoneyValueText.text = NumberT.NumberToShort(gm.TimeMoneyCur);
         var trueCountDown = cap < elapsed ? new TimeSpan(0, 0, 0) : cap - elapsed;
         timeMoneyCountDownText.text = trueCountDown.ToString(@"hh\:mm");
     }
@@ -673,7 +673,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         }
         AdsBuyMoneyCdProcessing = false;
         buyMoneyAdsCountDownText.text = $"可领取";
-        buyMoneyAdsCount.text = $"{NumberT.NumberToSort(2500 * SingletonConfigInResource<GameConfig>.Instance.developDataSet[GameManager.Instance.saveData.dLv_coinValue - 1].coinValue)}";
+        buyMoneyAdsCount.text = $"{NumberT.NumberToShort(2500 * SingletonConfigInResource<GameConfig>.Instance.developDataSet[GameManager.Instance.saveData.dLv_coinValue - 1].coinValue)}";
     }
     #endregion
 
@@ -787,14 +787,14 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         var curDevConfigParaA = curWeapon2Config.devStar[curWeapon2Save.paraLvA - 1];
         var curDevConfigParaB = curWeapon2Config.devStar[curWeapon2Save.paraLvB - 1];
 
-        secondWeaponParaAInfoDev.text = (NumberT.NumberToSort(curDevConfigParaA.paraANextCost));
-        secondWeaponParaBInfoDev.text = (NumberT.NumberToSort(curDevConfigParaB.paraBNextCost));
+        secondWeaponParaAInfoDev.text = (NumberT.NumberToShort(curDevConfigParaA.paraANextCost));
+        secondWeaponParaBInfoDev.text = (NumberT.NumberToShort(curDevConfigParaB.paraBNextCost));
 
         secondWeaponParaALv.text = $"{curWeapon2Config.paraNameA}(Lv{curWeapon2Save.paraLvA})";
         secondWeaponParaBLv.text = $"{curWeapon2Config.paraNameB}(Lv{curWeapon2Save.paraLvB})";
 
-        secondWeaponParaAValue.text = NumberT.NumberToSort(curDevConfigParaA.paraA[0] * 100, "0");
-        secondWeaponParaBValue.text = NumberT.NumberToSort(curDevConfigParaB.paraB[0]);
+        secondWeaponParaAValue.text = NumberT.NumberToShort(curDevConfigParaA.paraA[0] * 100, "0");
+        secondWeaponParaBValue.text = NumberT.NumberToShort(curDevConfigParaB.paraB[0]);
         var state = sd.Money >= (float)curDevConfigParaA.paraANextCost && curWeapon2Save.paraLvA < sd.dLv_fireSpeed;
         SetButtonState(secondWeaponParaAButton, state);
         var state2 = sd.Money >= (float)curDevConfigParaB.paraBNextCost && curWeapon2Save.paraLvB < sd.dLv_fireDamage;

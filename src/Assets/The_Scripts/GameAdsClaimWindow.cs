@@ -22,7 +22,7 @@ public class GameAdsClaimWindow : GameWindowBase<GameAdsClaimWindow>
         base.Show(effectAni);
 
         var manager = SingleMono<GameManager>.Instance;
-        coinText.text = NumberT.NumberToSort(manager.TimeMoneyCur, "0.0");
+        coinText.text = NumberT.NumberToShort(manager.TimeMoneyCur, "0.0");
     }
 
     public void Claim()

@@ -55,8 +55,8 @@ public class GameFinishWindow : GameWindowBase<GameFinishWindow>
         }
 
         FreshLevelInfo();
-        moneyClaimButtonText.text = NumberT.NumberToSort(SingleMono<GameManager>.Instance.moneyCurCurLevel);
-        moneyClaimButtonText3X.text = NumberT.NumberToSort(SingleMono<GameManager>.Instance.moneyCurCurLevel * 3);
+        moneyClaimButtonText.text = NumberT.NumberToShort(SingleMono<GameManager>.Instance.moneyCurCurLevel);
+        moneyClaimButtonText3X.text = NumberT.NumberToShort(SingleMono<GameManager>.Instance.moneyCurCurLevel * 3);
         claimFin = false;
         var fin = SingleMono<GameManager>.Instance.gameFin.Value;
         foreach (var obj in FinObjs)

@@ -29,7 +29,7 @@ public class GameLoginWindow : GameLoginWindowBase<GameLoginWindow>
         for (int i = 0; i < loginReward2s.Length; i++)
         {
             var item = SingletonConfigInResource<GameConfig>.Instance.developDataSet[SingleMono<GameManager>.Instance.saveData.dLv_coinValue - 1];
-            showMoneyInfoTexts[i].text = NumberT.NumberToSort((ulong)loginReward2s[i].rewardMoneyCount * item.coinValue);
+            showMoneyInfoTexts[i].text = NumberT.NumberToShort((ulong)loginReward2s[i].rewardMoneyCount * item.coinValue);
             if (loginReward2s[i].rewardMoney2 > 0)
             {
                 showMoney2InfoTexts[i].text = $"x{loginReward2s[i].rewardMoney2}";
