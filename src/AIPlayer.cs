@@ -10,7 +10,7 @@ public class AIPlayer : MonoBehaviour
 
     public Transform FirePoint;
     internal bool InGameStateOn = true;
-    internal bool loginStateOn;
+    internal bool fightStateOn;
     internal float tEnter, tStill, tExit;
 
     // Start is called before the first frame update
@@ -32,7 +32,7 @@ public class AIPlayer : MonoBehaviour
         }
 
         //到位之后再显示
-        loginStateOn = true;
+        fightStateOn = true;
         tStill = 0;
         GetComponent<PlayerFly>()?.EnterFight();
         while (tStill < StillDuring)
@@ -45,7 +45,7 @@ public class AIPlayer : MonoBehaviour
             }
         }
 
-        loginStateOn = false;
+        fightStateOn = false;
         tExit = 0;
         //AI离开
         GetComponent<PlayerFly>()?.EnterNormal();

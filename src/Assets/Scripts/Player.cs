@@ -296,7 +296,7 @@ public class Player : SingleMono<Player>, IFuncHP
                 var leftShift = -Vector3.right * offset * (0.5f + i / 2);
                 CreateBulletAtPos(FirePoint.position, FirePoint.position + leftShift);
 
-                if (ai != null && ai.loginStateOn)
+                if (ai != null && ai.fightStateOn)
                 {
                     CreateBulletAtPos(ai.FirePoint.position, ai.FirePoint.position + rightShift);
                     CreateBulletAtPos(ai.FirePoint.position, ai.FirePoint.position + leftShift);
@@ -307,7 +307,7 @@ public class Player : SingleMono<Player>, IFuncHP
         else
         {
             CreateBulletAtPos(FirePoint.position, FirePoint.position);
-            if (ai != null && ai.loginStateOn)
+            if (ai != null && ai.fightStateOn)
             {
                 CreateBulletAtPos(ai.FirePoint.position, ai.FirePoint.position);
             }               
@@ -321,7 +321,7 @@ public class Player : SingleMono<Player>, IFuncHP
                 CreateBulletAtPos(FirePoint.position, FirePoint.position + rightShift);
                 CreateBulletAtPos(FirePoint.position, FirePoint.position + leftShift);
 
-                if (ai != null && ai.loginStateOn)
+                if (ai != null && ai.fightStateOn)
                 {
                     CreateBulletAtPos(ai.FirePoint.position, ai.FirePoint.position + rightShift);
                     CreateBulletAtPos(ai.FirePoint.position, ai.FirePoint.position + leftShift);
