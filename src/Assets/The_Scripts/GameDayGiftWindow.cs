@@ -9,13 +9,13 @@ public class GameDayGiftWindow : GameWindowBase<GameDayGiftWindow>
     public Text moneyText;
     public int rubyCount=10;
     public int moneyCount=2500;
-    public ulong moneyValue_ => (ulong)moneyCount * SingletonConfigInResource<GameConfig>.Instance.developDataSet[SingleMono<GameManager>.Instance.saveData.dLv_coinValue - 1].coinValue;
+    public ulong moneyValue => (ulong)moneyCount * SingletonConfigInResource<GameConfig>.Instance.developDataSet[SingleMono<GameManager>.Instance.saveData.dLv_coinValue - 1].coinValue;
     ulong moneyGift;
     public override void Show(WindowAniType? effectAni = null)
     {
         base.Show(effectAni);
         rubyText.text = string.Format("钻石X{0}", rubyCount);
-        moneyText.text = string.Format("X{0}", moneyValue_);
+        moneyText.text = string.Format("X{0}", moneyValue);
         TJGsa.Event("DayGift_Show");
     }
 
@@ -54,7 +54,7 @@ public class GameDayGiftWindow : GameWindowBase<GameDayGiftWindow>
         beginPos = money2Pos?.position,
         effectCount = rubyCount
     });
-        save.MoneyAddWithEffect(moneyValue_, GameD.SaveData.MoneyEffect.FlyMoney,
+        save.MoneyAddWithEffect(moneyValue, GameD.SaveData.MoneyEffect.FlyMoney,
             new GameD.SaveData.MoneyChangePara()
             {
                 beginPos = moneyPos?.position,
