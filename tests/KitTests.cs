@@ -249,9 +249,9 @@ public class KitTests : GameTest
         Assert.Same(src, pix.mat.mainTexture);
 
         var fx = New<ParticleSystem>();
-        fx.gameObject.AddComponent<TTTT>().Play();
+        fx.gameObject.AddComponent<ParticlePlayStop>().Play();
         Assert.True(once.inits == 1 && fx.isPlaying);
-        fx.GetComponent<TTTT>().Stop();
+        fx.GetComponent<ParticlePlayStop>().Stop();
         Assert.False(fx.isPlaying);
         NoErrors();
     }

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class TTTT : MonoBehaviour
+public class ParticlePlayStop : MonoBehaviour
 {
     [ContextMenu("Stop")]
     public void Stop()
