@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 6, 7, 10 and 11: upgrades, second weapons, offline coins and ad rewards, the ruby exchange; the debug panel.</summary>
+/// <summary>Upgrades, second weapons, offline coins and ad rewards, the ruby exchange; the debug panel.</summary>
 public class EconomyTests : GameTest
 {
     static GameConfig Cfg => GameConfig.Instance;

@@ -11,7 +11,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 18 and 19: the People kit chains, AniEvent, and the small parts.</summary>
+/// <summary>The People kit chains, AniEvent, and the small parts.</summary>
 public class KitTests : GameTest
 {
     readonly List<string> hits = new List<string>();

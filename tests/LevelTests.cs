@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 3, 4 and 5: play a level, fail and relive, the finish window.</summary>
+/// <summary>Play a level, fail and relive, the finish window.</summary>
 public class LevelTests : GameTest
 {
     const string Lv1 = "\"dLv_fireSpeed\":1,\"dLv_fireDamage\":1,\"dLv_coinValue\":1,\"dLv_coinValue2\":1";

@@ -6,7 +6,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 using T = ToolItem.ToolType;
 
-/// <summary>Jobs 8 and 9: power-ups dropped by fruits, their buffs and the wingman; the fruit skills.</summary>
+/// <summary>Power-ups dropped by fruits, their buffs and the wingman; the fruit skills.</summary>
 public class PowerUpTests : GameTest, IDisposable
 {
     readonly float chance = Cfg.toolItemChance;

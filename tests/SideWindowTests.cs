@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using VELMENEX;
 using Xunit;
 
-/// <summary>Jobs 2, 12-17: consent after a restart, shop, VIP gift, day gift, check-in, missions, settings, rating, tutorials, save.</summary>
+/// <summary>Consent after a restart, shop, VIP gift, day gift, check-in, missions, settings, rating, tutorials, save.</summary>
 public class SideWindowTests : GameTest
 {
     static readonly int today = DateTime.Now.DayOfYear;

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1 and 2: the start and its menu, the first-start consent.</summary>
+/// <summary>The start and its menu, the first-start consent.</summary>
 public class StartTests : GameTest
 {
     [Fact]
